@@ -2,7 +2,6 @@ using StarterAssets;
 using System.Collections;
 using System.IO;
 using System.Linq;
-using TMPro;
 using Unity.Cinemachine;
 using Unity.XR.CoreUtils;
 using UnityEngine;

@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using System.Collections;
-using UnityEngine.XR;
 using UnityEngine.XR.Interaction.Toolkit.Inputs;
 using System;
 
