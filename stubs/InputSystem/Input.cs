@@ -1,5 +1,4 @@
-// Stand-in for the Input System package: Keyboard, Mouse, Gamepad, InputActions and their references,
-// fed by the host through SimulatedInput; a change takes effect at the start of the next frame.
+// Stand-in for the Input System package: Keyboard, Mouse, Gamepad, InputActions, fed by the host's SimulatedInput.
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,5 +1,4 @@
-// Stand-in for the UI event system: EventSystem and its selection, event data, handler interfaces,
-// ExecuteEvents and the input module base.
+// Stand-in for the UI event system: EventSystem selection, event data, handler interfaces, ExecuteEvents.
 using System;
 using System.Collections.Generic;
 using System.Linq;

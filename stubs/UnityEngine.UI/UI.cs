@@ -29,7 +29,6 @@ namespace UnityEngine.UI
     public class Text : Graphic
     {
         public string text = "";
-        public Text() { color = new Color(50f / 255f, 50f / 255f, 50f / 255f); }
     }
 
     [Serializable]

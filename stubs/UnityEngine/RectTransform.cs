@@ -1,5 +1,4 @@
-// Stand-in for the engine's RectTransform: anchors, pivot, sizeDelta, offsets and the rect they give,
-// with the anchored position derived from localPosition and the parent's rect.
+// Stand-in for the engine's RectTransform: anchors, pivot, sizeDelta, offsets, rect and world corners.
 using System.Collections.Generic;
 using System.Linq;
 
