@@ -55,7 +55,17 @@ public static partial class GameScene
         BuildUi(gm);
         BuildWorld(gm, terrain);
         Obj("cheatCodes", null, typeof(cheatCodes)).GetComponent<cheatCodes>().GM = gm;
+        AddCinematics(gm, vr);
+        AddAmbience(gm, vr);
+        AddControls(gm, vr);
+        AddDebug(gm, vr);
     }
+
+    // The parts of the scene that the later jobs need, each in its own file.
+    static partial void AddCinematics(GameManager gm, bool vr);
+    static partial void AddAmbience(GameManager gm, bool vr);
+    static partial void AddControls(GameManager gm, bool vr);
+    static partial void AddDebug(GameManager gm, bool vr);
 
     /// <summary>Flat at Ground near the centre, rising smoothly by 3 m towards the edges.</summary>
     static float Relief(float x, float z)
@@ -204,7 +214,7 @@ public static partial class GameScene
         var cc = player.GetComponent<CharacterController>();
         cc.height = 1.8f;
         cc.radius = 0.5f;
-        cc.center = new Vector3(0, 0.93f, 0);
+        cc.center = new Vector3(0, 0.9f, 0);
 
         GameObject cameraRoot = Obj("PlayerCameraRoot", player.transform);
         cameraRoot.transform.localPosition = new Vector3(0, 1.375f, 0);

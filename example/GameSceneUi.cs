@@ -320,20 +320,22 @@ public static partial class GameScene
         rq.anchorMax = new Vector2(0.8f, 1);
         gm.rtQuality = rtQuality;
 
-        void Setting(string name, Transform parent, string label, remoteSlider.setVariable variable, float max, bool whole, float y)
+        // Each slider starts at its setting's value, so remoteSlider's first Update leaves it armed.
+        void Setting(string name, Transform parent, string label, remoteSlider.setVariable variable, float max, bool whole, float y, float value)
         {
             Place(Text(name + "Label", parent, label), 0, y + 40, 500, 40);
             Slider s = Place(Hover(Slider(name, parent, max, whole)), 0, y, 500, 40);
+            s.value = value;
             var remote = s.gameObject.AddComponent<remoteSlider>();
             remote.GM = gm;
             remote.varForSlider = variable;
             s.onValueChanged.AddPersistentListener(remote, "setValueFromVar");
         }
-        Setting("sliderVolumeGlobal", rtVolume.transform, "Volume général", remoteSlider.setVariable.VolumeGlobal, 1, false, 150);
-        Setting("sliderVolumeAmbiant", rtVolume.transform, "Ambiance", remoteSlider.setVariable.VolumeAmbiant, 1, false, 50);
-        Setting("sliderVolumeFx", rtVolume.transform, "Effets", remoteSlider.setVariable.VolumeFx, 1, false, -50);
-        Setting("sliderVolumeClips", rtVolume.transform, "Enregistrements", remoteSlider.setVariable.VolumeClips, 1, false, -150);
-        Setting("sliderQuality", rtQuality.transform, "Qualité", remoteSlider.setVariable.QualityLevel, QualitySettings.names.Length - 1, true, 150);
+        Setting("sliderVolumeGlobal", rtVolume.transform, "Volume général", remoteSlider.setVariable.VolumeGlobal, 1, false, 150, gm.volumeGlobal);
+        Setting("sliderVolumeAmbiant", rtVolume.transform, "Ambiance", remoteSlider.setVariable.VolumeAmbiant, 1, false, 50, gm.volumeAmbiant);
+        Setting("sliderVolumeFx", rtVolume.transform, "Effets", remoteSlider.setVariable.VolumeFx, 1, false, -50, gm.volumeFx);
+        Setting("sliderVolumeClips", rtVolume.transform, "Enregistrements", remoteSlider.setVariable.VolumeClips, 1, false, -150, gm.volumeClips);
+        Setting("sliderQuality", rtQuality.transform, "Qualité", remoteSlider.setVariable.QualityLevel, QualitySettings.names.Length - 1, true, 150, QualitySettings.GetQualityLevel());
     }
 
     static Slider Hover(Slider s)
@@ -345,12 +347,14 @@ public static partial class GameScene
     /// <summary>The list and map buttons, the VR tree icons and the hover selector, as prefab assets.</summary>
     static void BuildPrefabs(GameManager gm)
     {
-        // Tree list button: child 0 the miniature, then the label BtnTree writes ("?" or the name).
-        Button tree = Hover(Button("treeBtnPrefab", null));
+        // Tree list button: its own Text is the label BtnTree writes ("?" or the name), found by
+        // GetComponentInChildren even while the menu is hidden (the object called on is always
+        // searched); child 0 is the miniature.
+        Button tree = Hover(Ui("treeBtnPrefab", null, typeof(Text), typeof(Button)).GetComponent<Button>());
         Engine.Prefab(tree.gameObject);
+        tree.GetComponent<Text>().text = "?";
         Place(tree, 0, 0, 200, 200);
         Ui("Miniature", tree.transform, typeof(Image));
-        Text("Label", tree.transform, "?");
         var btnTree = tree.gameObject.AddComponent<BtnTree>();
         tree.gameObject.AddComponent<AutoScrollToSelected>();
         tree.onClick.AddPersistentListener(btnTree, "clickBtn");

@@ -207,16 +207,17 @@ namespace UnityEngine
         public T[] GetComponentsInChildren<T>(bool includeInactive = false)
         {
             var result = new List<T>();
-            Collect(transformField, includeInactive, result);
+            Collect(transformField, includeInactive, result, true);
             return result.ToArray();
         }
 
-        static void Collect<T>(Transform t, bool includeInactive, List<T> result)
+        /// <summary>The object called on is always searched; its children only when active or asked for.</summary>
+        static void Collect<T>(Transform t, bool includeInactive, List<T> result, bool self)
         {
             GameObject go = t.gameObject;
-            if (!includeInactive && !go.activeInHierarchy) return;
+            if (!self && !includeInactive && !go.activeInHierarchy) return;
             result.AddRange(go.components.Where(c => !c.destroyed).OfType<T>());
-            foreach (Transform child in t.children.ToArray()) Collect(child, includeInactive, result);
+            foreach (Transform child in t.children.ToArray()) Collect(child, includeInactive, result, false);
         }
 
         public T GetComponentInParent<T>(bool includeInactive = false)
