@@ -33,7 +33,18 @@ using static Build;
 ///               ("splash"), z 76..82 over eauProfonde (SurfaceType "nage").
 ///   caisse      rigidbody 1 m box at (105, 2.5, 105), layer Default (pushLayers) [turn 45 0, walk 0 1].
 ///   Gallery     galerieIxrilix around (160, 40); ixrilixTeleporter trigger at (150, 50).
+///   Cinematics  (GameSceneCinematics.cs) accueil: activateObjects box 6 x 6 round the spawn (the player
+///               starts inside) turning on "lanterneAccueil"; deadZone (DeadZone) x 91..95, z 91..95
+///               [walk -1 -1 2]; declencheurCinematique x 110.5..113.5, z 104.5..107.5 [walk 2 1 3] plays
+///               sculptureGuetteur (124, 112)'s cinematic, which leaves the player near (123, 106) inside
+///               stopCounterZone (StopCounter) x 116..126, z 104..112.
 ///   Sound map   sea (green) z < 60, waves (red) z 60..90, forest (blue) x < 90 and z >= 90.
+///   Ambience    (GameSceneAmbience.cs; straight walks from the spawn) plante (93.8, 123.2) [turn 345 0,
+///               walk 0 1 6]: zonePousse r 8, proximitePlante r 6, reinitialiseurPlante box 3 at (92.6, 127.5);
+///               nuageArbre trigger r 6 (110.3, 128.2) [turn 20 0]; on one line [turn 110 0], no colliders:
+///               portail (122.6, 91.8), plays within 16 m at quality 1, then sourceSpeciale (133.8, 87.7),
+///               heard within 10 m; sons (volumeControl) at the spawn; in galerieIxrilix zoneGalerie
+///               (layer Ignore Raycast) x 148..172, z 28..46 and ambianceGalerie (triggerIntoGallery).
 /// </summary>
 public static partial class GameScene
 {
@@ -59,6 +70,7 @@ public static partial class GameScene
         AddAmbience(gm, vr);
         AddControls(gm, vr);
         AddDebug(gm, vr);
+        AddVr(gm, vr);
     }
 
     // The parts of the scene that the later jobs need, each in its own file.
@@ -66,6 +78,7 @@ public static partial class GameScene
     static partial void AddAmbience(GameManager gm, bool vr);
     static partial void AddControls(GameManager gm, bool vr);
     static partial void AddDebug(GameManager gm, bool vr);
+    static partial void AddVr(GameManager gm, bool vr);
 
     /// <summary>Flat at Ground near the centre, rising smoothly by 3 m towards the edges.</summary>
     static float Relief(float x, float z)
@@ -277,6 +290,7 @@ public static partial class GameScene
         GameObject origin = Obj("XROrigin", playerVR.transform, typeof(XROrigin), typeof(CharacterController));
         origin.layer = LayerMask.NameToLayer("Player");
         origin.transform.position = Spawn;
+        origin.GetComponent<CharacterController>().center = new Vector3(0, 1, 0);
         gm.XROrigin = origin;
         GameObject offset = Obj("Camera Offset", origin.transform);
         GameObject camera = Obj("cameraXR", offset.transform, typeof(Camera), typeof(TrackedPoseDriver), typeof(AudioListener));

@@ -383,6 +383,8 @@ public static partial class GameScene
         sculpt.gameObject.AddComponent<AutoScrollToSelected>();
         sculpt.onClick.AddPersistentListener(btnSculpt, "clickBtn");
         gm.sculptBtnPrefab = sculpt.gameObject;
+        // Init places the list buttons from their content's top-left corner.
+        foreach (Button b in new[] { tree, dessin, sculpt }) Rt(b).anchorMin = Rt(b).anchorMax = new Vector2(0, 1);
 
         // Map button (sculptures and the start point): icon, label, "s'y rendre" shown on hover. The
         // asset holds id 999 and interactable, so the copy made for the start point (kept 999 by

@@ -4,6 +4,9 @@ using UnityEngine.EventSystems;
 using UnityEngine.InputSystem.XR;
 using UnityEngine.UI;
 using UnityEngine.XR.Interaction.Toolkit.Inputs;
+using UnityEngine.XR.Interaction.Toolkit.Interactors;
+using UnityEngine.XR.Interaction.Toolkit.Samples.StarterAssets;
+using UnityEngine.XR.Interaction.Toolkit.UI;
 using static Build;
 
 /// <summary>Scene 0, the title: save slots, the confirm box, the loader and the XR rig, wired as the game wires them.</summary>
@@ -11,15 +14,22 @@ public static class TitleScene
 {
     public static void Build(bool vr)
     {
-        Obj("EventSystem", null, typeof(EventSystem));
+        Obj("EventSystem", null, typeof(EventSystem), typeof(XRUIInputModule));
         GameObject rig = Obj("XR Origin", null, typeof(XROrigin), typeof(XRInputModalityManager));
         GameObject offset = Obj("Camera Offset", rig.transform);
         GameObject camera = Obj("Main Camera", offset.transform, typeof(Camera), typeof(TrackedPoseDriver), typeof(AudioListener));
         camera.tag = "MainCamera";
         camera.transform.localPosition = new Vector3(0, 1.6f, 0);
         rig.GetComponent<XROrigin>().Camera = camera.GetComponent<Camera>();
-        GameObject left = Obj("Left Controller", offset.transform);
-        GameObject right = Obj("Right Controller", offset.transform);
+        GameObject Controller(string name)
+        {
+            GameObject c = Obj(name, offset.transform, typeof(ControllerInputActionManager));
+            Obj(name + " Ray", c.transform, typeof(XRRayInteractor));
+            return c;
+        }
+        GameObject left = Controller("Left Controller"), right = Controller("Right Controller");
+        var modality = rig.GetComponent<XRInputModalityManager>();
+        (modality.leftController, modality.rightController) = (left, right);
 
         var starter = Obj("Starter", null, typeof(Starter)).GetComponent<Starter>();
         starter.isVR = vr;

@@ -882,7 +882,7 @@ public class GameManager : MonoBehaviour
         hideTreeIntoMenu();
         confirmBox.SetActive(false);
         setPause(false);
-        HidePauseMenu();
+        StartCoroutine(HidePauseMenu());
         yield return null;
         // Time resumes before the one-second wait, since WaitForSeconds would never end at scale
         // 0. Player control unlocks only after the wait.
@@ -1954,7 +1954,7 @@ public class GameManager : MonoBehaviour
         {
             if (dir != Vector3.zero)
             {
-                playerTransform.rotation = Quaternion.LookRotation(-dir);
+                playerTransform.rotation = Quaternion.LookRotation(dir);
             }
         }
 

@@ -136,7 +136,7 @@ public class ReinitialiseurGlobal : MonoBehaviour
     void SetPrivateField(object obj, string fieldName, object value)
     {
         // Only fields declared on the exact runtime type are found; a missing name does nothing.
-        FieldInfo field = obj.GetType().GetField(fieldName, BindingFlags.NonPublic | BindingFlags.Instance);
+        FieldInfo field = obj.GetType().GetField(fieldName, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance);
         if (field != null)
             field.SetValue(obj, value);
     }
