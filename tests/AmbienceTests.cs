@@ -64,13 +64,16 @@ public class AmbienceTests
         Assert.False(On("lueurPlante"));
         Assert.Equal(1, Count(g.Do("walk 0 1 1", "wait 1"), Seuil));
         Assert.True(On("lueurPlante"));
+        // The global reset puts the progress itself back to 0, so no threshold is crossed on the way;
+        // switching its trigger off and on lets the player, still inside, enter again.
+        Assert.Equal(0, Count(g.Do("send reinitialiseurPlante ReinitialiserLaPlante"), Seuil));
+        Assert.InRange(anim.progressionActuelle, 0f, 0.01f);
+        g.Do("wait 1");
+        Assert.True(anim.JoueurDansZone);
         g.Do("send declencheurChargePlante ReinitialiserPousse", "wait 1");
         Assert.False(anim.JoueurDansZone);
         Assert.InRange(anim.progressionActuelle, 0f, 0.01f);
         Assert.Equal("plante_0", Game.Obj("plante2D").GetComponent<SpriteRenderer>().sprite.name);
-        // Switching the trigger off and on lets the player, still inside, enter again.
-        g.Do("send reinitialiseurPlante ReinitialiserLaPlante", "wait 1");
-        Assert.True(anim.JoueurDansZone);
     }
 
     [Fact]

@@ -41,6 +41,9 @@ public class CinematicTests
         Assert.Equal("Se téléporter à la galerie ?", Game.Obj("confirmBoxText").GetComponent<Text>().text);
         g.Do("click confirmOui", "wait 1");
         Assert.True(Vector3.Distance(tp, Player) < 0.1f && !GM.isPause);
+        Vector3 toGallery = GM.ixrilixAnim.transform.position - Player;
+        toGallery.y = 0;
+        Assert.True(Vector3.Angle(Game.Obj("PlayerCapsule").transform.forward, toGallery) < 1f);
 
         g.Do("key escape", "wait 1", "click btnSave");
         g.Start(commands: Load);

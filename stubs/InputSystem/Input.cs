@@ -10,7 +10,6 @@ namespace UnityEngine.InputSystem
     {
         protected InputControl(string name) { this.name = name; }
         public string name { get; }
-        public override string ToString() => name;
     }
 
     public class Keyboard
@@ -30,9 +29,6 @@ namespace UnityEngine.InputSystem
         }
 
         public KeyControl escapeKey => keys["escape"];
-        public KeyControl spaceKey => keys["space"];
-        public KeyControl enterKey => keys["enter"];
-        public KeyControl tabKey => keys["tab"];
         public KeyControl eKey => keys["e"];
 
         internal KeyControl Key(string name) => keys.TryGetValue(name ?? "", out KeyControl k) ? k
@@ -79,8 +75,6 @@ namespace UnityEngine.InputSystem
         public ButtonControl buttonWest { get; } = new ButtonControl("buttonWest");
         public ButtonControl aButton => buttonSouth;
         public ButtonControl bButton => buttonEast;
-        public ButtonControl xButton => buttonWest;
-        public ButtonControl yButton => buttonNorth;
         public ButtonControl startButton { get; } = new ButtonControl("start");
         public ButtonControl selectButton { get; } = new ButtonControl("select");
         public ButtonControl leftShoulder { get; } = new ButtonControl("leftShoulder");
@@ -144,9 +138,7 @@ namespace UnityEngine.InputSystem
         public void Disable() => enabled = false;
 
         public bool IsPressed() => enabled && value >= 0.5f;
-        public bool WasPressedThisFrame() => enabled && pressFrame == Time.frameCount;
         public bool WasReleasedThisFrame() => enabled && releaseFrame == Time.frameCount;
-        public T ReadValue<T>() where T : struct => enabled ? CallbackContext.Convert<T>(value, this) : default;
         public override string ToString() => name;
 
         /// <summary>The bound control goes down or up: the frame is recorded and, while enabled, the callbacks run.</summary>
@@ -175,12 +167,6 @@ namespace UnityEngine.InputSystem
         {
             internal CallbackContext(InputAction action) { this.action = action; }
             public InputAction action { get; }
-            public T ReadValue<T>() where T : struct => Convert<T>(action.value, action);
-            public bool ReadValueAsButton() => action.value >= 0.5f;
-
-            internal static T Convert<T>(float value, InputAction action) where T : struct
-                => typeof(T) == typeof(float) ? (T)(object)value
-                : throw new InvalidOperationException("Cannot read value of type '" + typeof(T).Name + "' from button action '" + action.name + "'");
         }
     }
 

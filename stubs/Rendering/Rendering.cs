@@ -5,12 +5,11 @@ using System.Linq;
 
 namespace UnityEngine.Rendering
 {
-    public enum ShadowCastingMode { Off, On, TwoSided, ShadowsOnly }
-    public enum LightProbeUsage { Off, BlendProbes, UseProxyVolume, CustomProvided }
+    public enum ShadowCastingMode { Off, On }
+    public enum LightProbeUsage { Off, BlendProbes }
 
     public class Volume : MonoBehaviour
     {
-        public float weight = 1f;
         public VolumeProfile profile;
     }
 

@@ -5,7 +5,7 @@ using UnityEngine.EventSystems;
 
 namespace UnityEngine
 {
-    public enum RenderMode { ScreenSpaceOverlay, ScreenSpaceCamera, WorldSpace }
+    public enum RenderMode { ScreenSpaceOverlay, WorldSpace }
 }
 
 namespace UnityEngine.UI
@@ -13,7 +13,6 @@ namespace UnityEngine.UI
     public abstract class Graphic : MonoBehaviour
     {
         public Color color = Color.white;
-        public bool raycastTarget = true;
     }
 
     public class Image : Graphic
@@ -92,12 +91,9 @@ namespace UnityEngine.UI
         bool wholeNumbersField;
         public SliderEvent onValueChanged = new SliderEvent();
 
-        public float minValue { get => minValueField; set { minValueField = value; Set(valueField, true); } }
         public float maxValue { get => maxValueField; set { maxValueField = value; Set(valueField, true); } }
         public bool wholeNumbers { get => wholeNumbersField; set { wholeNumbersField = value; Set(valueField, true); } }
         public float value { get => wholeNumbersField ? Mathf.Round(valueField) : valueField; set => Set(value, true); }
-
-        public void SetValueWithoutNotify(float input) => Set(input, false);
 
         void Set(float input, bool notify)
         {
@@ -116,7 +112,7 @@ namespace UnityEngine.UI
 
     public class CanvasScaler : MonoBehaviour
     {
-        public enum ScaleMode { ConstantPixelSize, ScaleWithScreenSize, ConstantPhysicalSize }
+        public enum ScaleMode { ConstantPixelSize, ScaleWithScreenSize }
 
         public ScaleMode uiScaleMode;
         public float scaleFactor = 1f;

@@ -28,7 +28,6 @@ namespace UnityEngine
     {
         Keyframe[] m_Curve;
 
-        public AnimationCurve() { m_Curve = new Keyframe[0]; }
         public AnimationCurve(params Keyframe[] keys) { this.keys = keys; }
 
         public Keyframe[] keys
@@ -36,8 +35,6 @@ namespace UnityEngine
             get => (Keyframe[])m_Curve.Clone();
             set => m_Curve = (value ?? new Keyframe[0]).OrderBy(k => k.time).ToArray();
         }
-        public int length => m_Curve.Length;
-        public Keyframe this[int index] => m_Curve[index];
 
         // Cubic Hermite between the keys around the time; held at the first and last key outside them.
         public float Evaluate(float time)
@@ -55,29 +52,6 @@ namespace UnityEngine
                  + (3f * s2 - 2f * s3) * b.value + (s3 - s2) * dt * b.inTangent;
         }
 
-        public int AddKey(Keyframe key)
-        {
-            if (m_Curve.Any(k => k.time == key.time)) return -1;
-            var list = m_Curve.ToList();
-            int index = list.Count(k => k.time < key.time);
-            list.Insert(index, key);
-            m_Curve = list.ToArray();
-            return index;
-        }
-
-        // Adds a key whose tangents follow its neighbours' slope (flat at the ends).
-        public int AddKey(float time, float value)
-        {
-            int i = AddKey(new Keyframe(time, value));
-            if (i > 0 && i < m_Curve.Length - 1)
-            {
-                Keyframe prev = m_Curve[i - 1], next = m_Curve[i + 1];
-                float slope = (next.value - prev.value) / (next.time - prev.time);
-                m_Curve[i].inTangent = m_Curve[i].outTangent = slope;
-            }
-            return i;
-        }
-
         public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd)
         {
             float slope = timeEnd == timeStart ? 0f : (valueEnd - valueStart) / (timeEnd - timeStart);
@@ -88,7 +62,7 @@ namespace UnityEngine
             => new AnimationCurve(new Keyframe(timeStart, valueStart), new Keyframe(timeEnd, valueEnd));
     }
 
-    public enum WrapMode { Default = 0, Once = 1, Clamp = 1, Loop = 2, ClampForever = 8 }
+    public enum WrapMode { Default = 0, Loop = 2, ClampForever = 8 }
 
     public class AnimationEvent
     {
@@ -128,7 +102,6 @@ namespace UnityEngine
 
         /// <summary>Stand-in: set by whoever makes the clip, as its curves would give it.</summary>
         public float length { get; set; }
-        public float frameRate { get; set; } = 60f;
         public bool legacy { get; set; }
         public WrapMode wrapMode { get; set; }
         public AnimationEvent[] events
@@ -150,8 +123,6 @@ namespace UnityEngine
         public float weight { get; set; }
         public WrapMode wrapMode { get; set; }
         public float length => clip != null ? clip.length : 0f;
-        public float time { get => (float)position; set => position = value; }
-        public float normalizedTime { get => length > 0f ? time / length : 0f; set => position = value * length; }
     }
 
     public class Animation : Behaviour
@@ -173,10 +144,8 @@ namespace UnityEngine
         }
 
         public AnimationState this[string name] => states.FirstOrDefault(s => s.name == name);
-        public bool isPlaying => states.Any(s => s.enabled);
         public bool IsPlaying(string name) => this[name]?.enabled ?? false;
         public AnimationClip GetClip(string name) => this[name]?.clip;
-        public int GetClipCount() => states.Count;
 
         public void AddClip(AnimationClip clip, string newName)
         {
@@ -208,8 +177,6 @@ namespace UnityEngine
             return true;
         }
 
-        public void Stop() => states.ForEach(StopState);
-        public void Stop(string name) { if (this[name] != null) StopState(this[name]); }
         static void StopState(AnimationState s) { s.enabled = false; s.position = 0; s.weight = 0f; }
 
         void OnEnable() { if (playAutomatically && defaultClip != null) Play(); }
@@ -270,12 +237,7 @@ namespace UnityEngine
     {
         internal int m_Name, m_Path;
         internal float m_NormalizedTime, m_Length, m_Speed;
-        public int shortNameHash => m_Name;
-        public int fullPathHash => m_Path;
         public float normalizedTime => m_NormalizedTime;
-        public float length => m_Length;
-        public float speed => m_Speed;
-        public bool IsName(string name) { int h = Animator.StringToHash(name); return h == m_Name || h == m_Path; }
     }
 
     public class Animator : Behaviour
@@ -286,7 +248,6 @@ namespace UnityEngine
         int current;
         double position;
         public float speed { get; set; } = 1f;
-        public int layerCount => 1;
         // The Animator's own Update(float) is not the Update message.
         internal override bool ReceivesUpdates => false;
 
@@ -308,9 +269,6 @@ namespace UnityEngine
 
         int IndexOf(int hash) => states.FindIndex(s => s.hash == hash || s.pathHash == hash);
         public bool HasState(int layerIndex, int stateID) => layerIndex == 0 && IndexOf(stateID) >= 0;
-
-        public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity)
-            => Play(StringToHash(stateName), layer, normalizedTime);
 
         // Hash 0 is the current state; an infinite time keeps the current state's time, else starts at 0.
         public void Play(int stateNameHash, int layer = -1, float normalizedTime = float.NegativeInfinity)

@@ -3,8 +3,8 @@ using System;
 
 namespace UnityEngine
 {
-    public enum AudioRolloffMode { Logarithmic, Linear, Custom }
-    public enum AudioSourceCurveType { CustomRolloff, SpatialBlend, ReverbZoneMix, Spread }
+    public enum AudioRolloffMode { Logarithmic, Custom }
+    public enum AudioSourceCurveType { CustomRolloff }
 
     public sealed class AudioClip : Object
     {
@@ -18,9 +18,6 @@ namespace UnityEngine
             return new AudioClip { name = name, sampleCount = lengthSamples, channelCount = channels, sampleRate = frequency };
         }
 
-        public int samples => sampleCount;
-        public int channels => channelCount;
-        public int frequency => sampleRate;
         public float length => sampleRate > 0 ? (float)sampleCount / sampleRate : 0f;
     }
 
@@ -41,10 +38,8 @@ namespace UnityEngine
         public float pitch = 1f;
         public bool loop;
         public bool playOnAwake = true;
-        public bool mute;
         public float spatialBlend;
         public float dopplerLevel = 1f;
-        public float minDistance = 1f;
         public float maxDistance = 500f;
         public AudioRolloffMode rolloffMode;
 
@@ -77,7 +72,6 @@ namespace UnityEngine
         }
 
         public void Pause() { if (playing) paused = true; }
-        public void UnPause() => paused = false;
         public void Stop() { playing = paused = false; position = 0; }
 
         public void SetCustomCurve(AudioSourceCurveType type, AnimationCurve curve) => customCurves[(int)type] = new AnimationCurve(curve.keys);

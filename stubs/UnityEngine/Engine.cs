@@ -24,7 +24,6 @@ namespace UnityEngine
     {
         internal static readonly List<(Object obj, float at)> destroyQueue = new List<(Object, float)>();
         internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
-        internal static readonly SceneData dontDestroyScene = new SceneData { name = "DontDestroyOnLoad", buildIndex = -1, running = true };
         internal static SceneData activeScene;
         static SceneData buildingScene;
 
@@ -65,7 +64,7 @@ namespace UnityEngine
         /// <summary>Ends what a run left (scenes, coroutines, time, settings read), for a new run in the same process.</summary>
         public static void Reset()
         {
-            foreach (GameObject root in (activeScene?.roots ?? new List<GameObject>()).Concat(dontDestroyScene.roots).ToList()) DestroyNow(root);
+            foreach (GameObject root in (activeScene?.roots ?? new List<GameObject>()).ToList()) DestroyNow(root);
             activeScene = null;
             coroutines.Clear();
             destroyQueue.Clear();
@@ -76,15 +75,12 @@ namespace UnityEngine
             QuitRequested = false;
         }
 
-        /// <summary>The objects of the running scenes, in hierarchy order.</summary>
+        /// <summary>The objects of the running scene, in hierarchy order.</summary>
         public static IEnumerable<GameObject> SceneObjects()
         {
-            var scenes = new List<SceneData> { dontDestroyScene };
-            if (activeScene != null) scenes.Insert(0, activeScene);
-            foreach (SceneData s in scenes)
-                foreach (GameObject root in s.roots.ToArray())
-                    foreach (Transform t in root.transform.SelfAndDescendants())
-                        if (!t.gameObject.destroyed) yield return t.gameObject;
+            foreach (GameObject root in activeScene?.roots.ToArray() ?? new GameObject[0])
+                foreach (Transform t in root.transform.SelfAndDescendants())
+                    if (!t.gameObject.destroyed) yield return t.gameObject;
         }
 
         /// <summary>Runs one frame of <paramref name="dt"/> seconds.</summary>
@@ -266,12 +262,6 @@ namespace UnityEngine
         internal static void StopCoroutines(MonoBehaviour owner)
         {
             foreach (Coroutine c in coroutines.Where(c => c.owner == owner)) c.stopped = true;
-        }
-
-        internal static IEnumerator Delayed(MonoBehaviour mb, string method, float time)
-        {
-            yield return new WaitForSeconds(time);
-            Invoke(mb, method, null, true);
         }
 
         static void RunCoroutines(bool endOfFrame)

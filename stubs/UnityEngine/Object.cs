@@ -8,10 +8,9 @@ using UnityEngine.SceneManagement;
 
 namespace UnityEngine
 {
-    public enum FindObjectsInactive { Exclude, Include }
-    public enum FindObjectsSortMode { None, InstanceID }
+    public enum FindObjectsInactive { Include }
+    public enum FindObjectsSortMode { None }
     public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
-    public enum HideFlags { None = 0, DontSave = 52, HideAndDontSave = 61 }
 
     public class Object
     {
@@ -20,10 +19,8 @@ namespace UnityEngine
         [NonSerialized] internal bool destroyed;
         [NonSerialized] internal bool destroyQueued;
         string objectName = "";
-        public HideFlags hideFlags;
 
         public virtual string name { get => objectName; set => objectName = value ?? ""; }
-        public int GetInstanceID() => id;
         public override string ToString() => name + " (" + GetType().FullName + ")";
         public override bool Equals(object other) => other is Object o ? this == o : other == null && !this;
         public override int GetHashCode() => id;
@@ -45,18 +42,9 @@ namespace UnityEngine
             if (!IsNull(obj)) Engine.DestroyNow(obj);
         }
 
-        public static void DontDestroyOnLoad(Object target)
-        {
-            GameObject go = target as GameObject ?? (target as Component)?.gameObject;
-            if (go != null) go.transform.root.gameObject.MoveToScene(Engine.dontDestroyScene);
-        }
-
         public static T Instantiate<T>(T original) where T : Object => (T)Clone(original, null, false, null);
         public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Clone(original, parent, false, null);
-        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object => (T)Clone(original, parent, worldPositionStays, null);
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => (T)Clone(original, null, true, (position, rotation));
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object => (T)Clone(original, parent, true, (position, rotation));
-        public static Object Instantiate(Object original) => Clone(original, null, false, null);
 
         static Object Clone(Object original, Transform parent, bool worldPositionStays, (Vector3, Quaternion)? pose)
         {
@@ -89,8 +77,6 @@ namespace UnityEngine
         }
 
         public static T FindAnyObjectByType<T>() where T : Object => FindAll<T>(false).FirstOrDefault();
-        public static T FindAnyObjectByType<T>(FindObjectsInactive inactive) where T : Object => FindAll<T>(inactive == FindObjectsInactive.Include).FirstOrDefault();
-        public static T FindFirstObjectByType<T>() where T : Object => FindAll<T>(false).FirstOrDefault();
         public static T[] FindObjectsByType<T>(FindObjectsSortMode sortMode) where T : Object => FindAll<T>(false).ToArray();
         public static T[] FindObjectsByType<T>(FindObjectsInactive inactive, FindObjectsSortMode sortMode = FindObjectsSortMode.None) where T : Object
             => FindAll<T>(inactive == FindObjectsInactive.Include).ToArray();
@@ -125,7 +111,6 @@ namespace UnityEngine
         public int layer;
         public string tag = "Untagged";
 
-        public GameObject() : this("New Game Object") { }
         public GameObject(string name, params Type[] components)
         {
             this.name = name;
@@ -140,7 +125,6 @@ namespace UnityEngine
         internal GameObject(bool bare) { }
 
         public Transform transform => transformField;
-        public GameObject gameObject => this;
         public Scene scene => new Scene(sceneData);
         public bool activeSelf => active;
         public bool activeInHierarchy => !destroyed && active && (transformField.parent == null || transformField.parent.gameObject.activeInHierarchy);
@@ -233,9 +217,7 @@ namespace UnityEngine
 
         public bool CompareTag(string value) => tag == value;
 
-        public void SendMessage(string methodName) => SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
         public void SendMessage(string methodName, object value) => SendMessage(methodName, value, SendMessageOptions.RequireReceiver);
-        public void SendMessage(string methodName, SendMessageOptions options) => SendMessage(methodName, null, options);
         public void SendMessage(string methodName, object value, SendMessageOptions options)
         {
             bool received = false;
@@ -245,26 +227,6 @@ namespace UnityEngine
             if (!received && options == SendMessageOptions.RequireReceiver)
                 Debug.LogError("SendMessage " + methodName + " has no receiver!");
         }
-
-        public static GameObject Find(string name)
-        {
-            string[] path = name.Trim('/').Split('/');
-            foreach (GameObject go in Engine.SceneObjects())
-            {
-                if (!go.activeInHierarchy || go.name != path[path.Length - 1]) continue;
-                Transform t = go.transform;
-                bool match = true;
-                for (int i = path.Length - 2; i >= 0 && match; i--)
-                {
-                    t = t.parent;
-                    match = t != null && t.name == path[i];
-                }
-                if (match && (!name.StartsWith("/") || t.parent == null)) return go;
-            }
-            return null;
-        }
-
-        public static GameObject FindWithTag(string tag) => Engine.SceneObjects().FirstOrDefault(g => g.activeInHierarchy && g.tag == tag);
     }
 
     public partial class Component : Object
@@ -275,7 +237,6 @@ namespace UnityEngine
         public GameObject gameObject => go;
         public Transform transform => go.transform;
         public override string name { get => go != null ? go.name : base.name; set { if (go != null) go.name = value; else base.name = value; } }
-        public string tag { get => go.tag; set => go.tag = value; }
 
         /// <summary>Whether the component takes part in Update and the other per-frame messages.</summary>
         internal virtual bool ReceivesUpdates => true;
@@ -285,16 +246,12 @@ namespace UnityEngine
         internal virtual void EngineFrame() { }
 
         public T GetComponent<T>() => go.GetComponent<T>();
-        public Component GetComponent(Type type) => go.GetComponent(type);
         public bool TryGetComponent<T>(out T component) => go.TryGetComponent(out component);
         public T[] GetComponents<T>() => go.GetComponents<T>();
         public T GetComponentInChildren<T>(bool includeInactive = false) => go.GetComponentInChildren<T>(includeInactive);
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => go.GetComponentsInChildren<T>(includeInactive);
         public T GetComponentInParent<T>(bool includeInactive = false) => go.GetComponentInParent<T>(includeInactive);
         public bool CompareTag(string value) => go.CompareTag(value);
-        public void SendMessage(string methodName) => go.SendMessage(methodName);
-        public void SendMessage(string methodName, object value) => go.SendMessage(methodName, value);
-        public void SendMessage(string methodName, object value, SendMessageOptions options) => go.SendMessage(methodName, value, options);
     }
 
     public class Behaviour : Component
@@ -320,8 +277,6 @@ namespace UnityEngine
 
     public class MonoBehaviour : Behaviour
     {
-        public bool useGUILayout = true;
-
         public Coroutine StartCoroutine(IEnumerator routine)
         {
             if (!go.Running)
@@ -331,27 +286,15 @@ namespace UnityEngine
             }
             return Engine.StartCoroutine(this, routine);
         }
-        public Coroutine StartCoroutine(string methodName) => StartCoroutine((IEnumerator)Engine.Call(this, methodName, null));
-        public void StopCoroutine(Coroutine routine) { if (routine != null) routine.stopped = true; }
-        public void StopCoroutine(IEnumerator routine) => Engine.coroutines.Where(c => c.owner == this && c.Holds(routine)).ToList().ForEach(c => c.stopped = true);
         public void StopAllCoroutines() => Engine.StopCoroutines(this);
-        public void Invoke(string methodName, float time) => StartCoroutine(Engine.Delayed(this, methodName, time));
-        public static void print(object message) => Debug.Log(message);
     }
 
     public class YieldInstruction { }
     public sealed class WaitForEndOfFrame : YieldInstruction { }
-    public sealed class WaitForFixedUpdate : YieldInstruction { }
     public sealed class WaitForSeconds : YieldInstruction
     {
         internal float seconds;
         public WaitForSeconds(float seconds) { this.seconds = seconds; }
-    }
-    public class WaitForSecondsRealtime : CustomYieldInstruction
-    {
-        float until;
-        public WaitForSecondsRealtime(float time) { until = Time.realtimeSinceStartup + time; }
-        public override bool keepWaiting => Time.realtimeSinceStartup < until;
     }
     public abstract class CustomYieldInstruction : IEnumerator
     {
@@ -369,6 +312,5 @@ namespace UnityEngine
         internal float waitUntil;
         internal int resumeFrame;
         internal bool stopped, done, atEndOfFrame;
-        internal bool Holds(IEnumerator e) => stack.Contains(e);
     }
 }

@@ -9,7 +9,7 @@ using UnityEngine.Rendering;
 
 namespace UnityEngine
 {
-    public enum FilterMode { Point, Bilinear, Trilinear }
+    public enum FilterMode { Point, Bilinear }
     public enum TextureWrapMode { Repeat, Clamp }
     public enum TextureFormat { RGB24, RGBA32, ARGB32 }
     public enum RenderTextureFormat { ARGB32, ARGBHalf, ARGBFloat, R8, RHalf, RFloat, Depth }
@@ -143,7 +143,6 @@ namespace UnityEngine
 
         public bool Create() => created = true;
         public void Release() => created = false;
-        public bool IsCreated() => created;
     }
 
     public sealed class Sprite : Object
@@ -185,7 +184,6 @@ namespace UnityEngine
         string ColorName => properties.ContainsKey("_BaseColor") ? "_BaseColor" : "_Color";
         public Color color { get => GetColor(ColorName); set => SetColor(ColorName, value); }
 
-        public bool HasProperty(string name) => properties.ContainsKey(name);
         public void SetFloat(string name, float value) => properties[name] = value;
         public float GetFloat(string name) => properties.TryGetValue(name, out object v) && v is float f ? f : 0f;
         public void SetColor(string name, Color value) => properties[name] = (Vector4)value;
@@ -206,20 +204,6 @@ namespace UnityEngine
         [NonSerialized] bool ownsMesh;
         Mesh sharedMeshField;
         public Mesh sharedMesh { get => sharedMeshField; set { sharedMeshField = value; ownsMesh = false; } }
-        // The first read makes this filter its own copy of the shared mesh.
-        public Mesh mesh
-        {
-            get
-            {
-                if (!ownsMesh && sharedMeshField)
-                {
-                    sharedMeshField = new Mesh { name = sharedMeshField.name + " Instance", bounds = sharedMeshField.bounds };
-                    ownsMesh = true;
-                }
-                return sharedMeshField;
-            }
-            set { sharedMeshField = value; ownsMesh = true; }
-        }
     }
 
     public class Renderer : Component
@@ -273,7 +257,6 @@ namespace UnityEngine
     public class SpriteRenderer : Renderer
     {
         public Sprite sprite { get; set; }
-        public Color color { get; set; } = Color.white;
     }
 
     public class LineRenderer : Renderer
@@ -326,7 +309,6 @@ namespace UnityEngine
     public class Light : Behaviour
     {
         public float intensity { get; set; } = 1f;
-        public Color color { get; set; } = Color.white;
         public int cullingMask { get; set; } = -1;
         public int renderingLayerMask { get; set; } = 1;
     }

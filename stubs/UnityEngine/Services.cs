@@ -72,14 +72,9 @@ namespace UnityEngine
         static void Write(string kind, object message)
             => Engine.Output.WriteLine(kind + (message?.ToString() ?? "Null").Replace("\r\n", " ").Replace('\n', ' '));
         public static void Log(object message) => Write("", message);
-        public static void Log(object message, Object context) => Write("", message);
         public static void LogWarning(object message) => Write("Warning: ", message);
-        public static void LogWarning(object message, Object context) => Write("Warning: ", message);
         public static void LogError(object message) => Write("Error: ", message);
-        public static void LogError(object message, Object context) => Write("Error: ", message);
         public static void LogException(Exception exception) => Write("Exception: ", exception.GetType().Name + ": " + exception.Message);
-        public static void DrawRay(Vector3 start, Vector3 dir, Color color = default, float duration = 0f) { }
-        public static void DrawLine(Vector3 start, Vector3 end, Color color = default, float duration = 0f) { }
     }
 
     public static class Screen
@@ -88,7 +83,7 @@ namespace UnityEngine
         public static int height { get; set; } = 1080;
     }
 
-    public enum CursorLockMode { None, Locked, Confined }
+    public enum CursorLockMode { None, Locked }
     public static class Cursor
     {
         public static bool visible { get; set; } = true;
@@ -104,7 +99,6 @@ namespace UnityEngine
         public static implicit operator int(LayerMask mask) => mask.m_Mask;
         public static implicit operator LayerMask(int mask) => new LayerMask { m_Mask = mask };
         public static int NameToLayer(string layerName) => Array.IndexOf(Names, layerName);
-        public static string LayerToName(int layer) => layer >= 0 && layer < 32 ? Names[layer] ?? "" : "";
         public static int GetMask(params string[] layerNames)
             => layerNames.Select(NameToLayer).Where(l => l >= 0).Aggregate(0, (m, l) => m | 1 << l);
     }
@@ -155,12 +149,7 @@ namespace UnityEngine
         public static void Reload() => values = null;
         public static bool HasKey(string key) => Values.ContainsKey(key);
         public static int GetInt(string key, int defaultValue = 0) => Values.TryGetValue(key, out JsonNode v) ? v.GetValue<int>() : defaultValue;
-        public static float GetFloat(string key, float defaultValue = 0f) => Values.TryGetValue(key, out JsonNode v) ? v.GetValue<float>() : defaultValue;
-        public static string GetString(string key, string defaultValue = "") => Values.TryGetValue(key, out JsonNode v) ? v.GetValue<string>() : defaultValue;
         public static void SetInt(string key, int value) => Values[key] = value;
-        public static void SetFloat(string key, float value) => Values[key] = value;
-        public static void SetString(string key, string value) => Values[key] = value;
-        public static void DeleteKey(string key) => Values.Remove(key);
         public static void Save()
         {
             var obj = new JsonObject();

@@ -7,14 +7,6 @@ namespace UnityEngine
     {
         public TerrainData terrainData;
         public float treeDistance = 5000f;
-
-        /// <summary>Height of the surface under a world position, above the terrain's own y.</summary>
-        public float SampleHeight(Vector3 worldPosition)
-        {
-            if (terrainData == null) return 0f;
-            Vector3 p = worldPosition - transform.position, size = terrainData.size;
-            return terrainData.GetInterpolatedHeight(p.x / size.x, p.z / size.z);
-        }
     }
 
     public class TerrainLayer : Object
@@ -58,16 +50,6 @@ namespace UnityEngine
             set { resolution = Math.Max(2, value); heights = new float[resolution, resolution]; }
         }
 
-        /// <summary>Heights, normalized 0..1 of size.y, indexed [z, x].</summary>
-        public float[,] GetHeights(int xBase, int yBase, int width, int height)
-        {
-            CheckRange(xBase, yBase, width, height, resolution);
-            var result = new float[height, width];
-            for (int y = 0; y < height; y++)
-                for (int x = 0; x < width; x++) result[y, x] = heights[yBase + y, xBase + x];
-            return result;
-        }
-
         public void SetHeights(int xBase, int yBase, float[,] values)
         {
             CheckRange(xBase, yBase, values.GetLength(1), values.GetLength(0), resolution);
@@ -98,7 +80,6 @@ namespace UnityEngine
         public int alphamapResolution { get => alphaResolution; set => alphaResolution = Math.Max(1, value); }
         public int alphamapWidth => alphaResolution;
         public int alphamapHeight => alphaResolution;
-        public int alphamapLayers => layers.Length;
 
         float[,,] Alphamaps()
         {

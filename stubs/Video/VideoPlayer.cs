@@ -27,7 +27,6 @@ namespace UnityEngine.Video
         public bool isLooping;
 
         public bool isPlaying => playing && !paused;
-        public bool isPaused => paused;
         public ulong frameCount => clip != null ? clip.frameCount : 0;
         public float frameRate => clip != null ? (float)clip.frameRate : 0f;
         public double length => clip != null ? clip.length : 0;
@@ -46,7 +45,6 @@ namespace UnityEngine.Video
             paused = false;
         }
 
-        public void Pause() { if (playing) paused = true; }
         public void Stop() { playing = paused = shown = false; position = 0; }
 
         void OnEnable() { if (playOnAwake) Play(); }

@@ -36,7 +36,6 @@ namespace UnityEngine.XR.Interaction.Toolkit
     {
         [SerializeField] int m_Bits;
         public int value { get => m_Bits; set => m_Bits = value; }
-        public static implicit operator int(InteractionLayerMask mask) => mask.m_Bits;
         public static implicit operator InteractionLayerMask(int bits) => new InteractionLayerMask { m_Bits = bits };
     }
 
@@ -62,7 +61,6 @@ namespace UnityEngine.XR.Interaction.Toolkit.Interactables
     public interface IXRHoverInteractable
     {
         Transform transform { get; }
-        bool isHovered { get; }
     }
 
     public class XRSimpleInteractable : MonoBehaviour, IXRHoverInteractable
@@ -74,9 +72,6 @@ namespace UnityEngine.XR.Interaction.Toolkit.Interactables
         public HoverEnterEvent hoverEntered = new HoverEnterEvent();
         public HoverExitEvent hoverExited = new HoverExitEvent();
         [NonSerialized] internal readonly List<XRBaseInteractor> hoveringInteractors = new List<XRBaseInteractor>();
-
-        public bool isHovered => hoveringInteractors.Count > 0;
-        public List<IXRHoverInteractor> interactorsHovering => new List<IXRHoverInteractor>(hoveringInteractors);
 
         void OnEnable() => registered.Add(this);
 
@@ -103,7 +98,6 @@ namespace UnityEngine.XR.Interaction.Toolkit.Interactors
 {
     public interface IXRHoverInteractor
     {
-        Transform transform { get; }
     }
 
     public abstract class XRBaseInteractor : MonoBehaviour, IXRHoverInteractor
@@ -112,9 +106,6 @@ namespace UnityEngine.XR.Interaction.Toolkit.Interactors
         public HoverEnterEvent hoverEntered = new HoverEnterEvent();
         public HoverExitEvent hoverExited = new HoverExitEvent();
         [NonSerialized] readonly List<IXRHoverInteractable> hovered = new List<IXRHoverInteractable>();
-
-        public List<IXRHoverInteractable> interactablesHovered => new List<IXRHoverInteractable>(hovered);
-        public bool hasHover => hovered.Count > 0;
 
         /// <summary>The collider this interactor points at this frame, if any.</summary>
         internal abstract Collider PointedCollider();
