@@ -5,6 +5,7 @@ using UnityEngine.Rendering.Universal;
 using UnityEngine.UI;
 using UnityEngine.Video;
 using Xunit;
+using static Game;
 
 /// <summary>Growing plant, ambience, drawing audio, drawings in the world (G16-G19); places in GameScene.cs's layout.</summary>
 public class AmbienceTests
@@ -12,7 +13,6 @@ public class AmbienceTests
     static Game Play(params string[] commands)
         => new Game().Start(commands: new[] { "wait 1", "click Slot1", "wait 4" }.Concat(commands).ToArray());
 
-    static GameManager GM => Game.Find<GameManager>();
     static bool On(string name) => Game.Obj(name).activeSelf;
     static AudioSource Audio(string name) => Game.Obj(name).GetComponent<AudioSource>();
     static string Options(string slider, float value) => "key escape|click btnOptions|slide " + slider + " " + value + "|key escape|wait 0.4";

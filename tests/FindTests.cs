@@ -4,6 +4,7 @@ using StarterAssets;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static Game;
 
 /// <summary>Walking and finding (G4, G6-G8, G12, G13), from the spawn (100, 2, 100) facing +z.</summary>
 public class FindTests
@@ -11,8 +12,6 @@ public class FindTests
     static Game Play(params string[] commands)
         => new Game().Start(commands: new[] { "wait 1", "click Slot1", "wait 4" }.Concat(commands).ToArray());
 
-    static GameManager GM => Game.Find<GameManager>();
-    static bool On(string name) => Game.Obj(name).activeInHierarchy;
     static Vector3 Player => Game.Find<FirstPersonController>().transform.position;
 
     /// <summary>The clips of the one-shots heard while the command runs n times.</summary>

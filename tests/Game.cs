@@ -43,6 +43,8 @@ public sealed class Game : IDisposable
 
     public static T Find<T>() where T : UnityEngine.Object => UnityEngine.Object.FindAnyObjectByType<T>();
     public static GameObject Obj(string name) => Host.Find(name, false);
+    public static GameManager GM => Find<GameManager>();
+    public static bool On(string name) => Obj(name).activeInHierarchy;
 
     public void Dispose() => Directory.Delete(Dir, true);
 }

@@ -5,13 +5,13 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
+using static Game;
 
 public class GameTests
 {
     // Title, Slot1, then the loading and the second before the player is free.
     static readonly string[] Enter = { "wait 1", "click Slot1", "wait 2.5" };
     static Game Play() => new Game().Start(commands: Enter);
-    static GameManager GM => Game.Find<GameManager>();
     static Vector3 PlayerPos => GM.GetComponent<MiniMap>().player.position;
     static bool Active(string name) => Game.Obj(name).activeInHierarchy;
     static Button Btn(string name) => Game.Obj(name).GetComponent<Button>();

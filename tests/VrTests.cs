@@ -3,6 +3,7 @@ using System.IO;
 using UnityEngine;
 using UnityEngine.InputSystem;
 using Xunit;
+using static Game;
 
 /// <summary>VR (G20, T1-T3 with --vr). The rig stands at (100, 2, 100); the Chêne's mesh detector is at (98, 102), the Pin's capsule at (102, 98).</summary>
 public class VrTests
@@ -16,8 +17,6 @@ public class VrTests
         return g.Start(vr: true, commands: new[] { "wait 1", "click Slot1", "wait 4" });
     }
 
-    static GameManager GM => Game.Find<GameManager>();
-    static bool On(string name) => Game.Obj(name).activeInHierarchy;
     static Transform Rig => Game.Obj("XROrigin").transform;
 
     [Fact]
