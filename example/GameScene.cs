@@ -44,7 +44,7 @@ using static Build;
 ///               nuageArbre trigger r 6 (110.3, 128.2) [turn 20 0]; on one line [turn 110 0], no colliders:
 ///               portail (122.6, 91.8), plays within 16 m at quality 1, then sourceSpeciale (133.8, 87.7),
 ///               heard within 10 m; sons (volumeControl) at the spawn; in galerieIxrilix zoneGalerie
-///               (layer Ignore Raycast) x 148..172, z 28..46 and ambianceGalerie (triggerIntoGallery).
+///               (layer Ignore Raycast) x 148..172, z 28..46; outside it ambianceGalerie (triggerIntoGallery).
 /// </summary>
 public static partial class GameScene
 {
@@ -145,7 +145,6 @@ public static partial class GameScene
         go.layer = LayerMask.NameToLayer("Terrain");
         var terrain = go.GetComponent<Terrain>();
         terrain.terrainData = data;
-        terrain.treeDistance = 250;
         go.GetComponent<TerrainCollider>().terrainData = data;
         gm.terrain = terrain;
 
@@ -381,8 +380,9 @@ public static partial class GameScene
             var info = d.GetComponent<DessinInfo>();
             info.nomEnfant = author;
             string key = author.ToLowerInvariant();
-            info.dessin = Sprite("dessin_" + key, 64, 96);
-            info.dessinHD = Sprite("dessin_" + key + "_hd", 256, 384);
+            (int w, int h) = i == 3 ? (96, 64) : (64, 96); // Nathan's is landscape
+            info.dessin = Sprite("dessin_" + key, w, h);
+            info.dessinHD = Sprite("dessin_" + key + "_hd", w * 4, h * 4);
             info.enregistrementAudio = recording;
         }
         Dessin(0, "Lucie", 100, 110, Clip("enregistrement_lucie", 65f));
@@ -448,6 +448,7 @@ public static partial class GameScene
         origin.transform.position = OnGround(150, 30);
         GameObject offset = Obj("Camera Offset", origin.transform);
         GameObject camera = Obj("cameraCinematique", offset.transform, typeof(Camera), typeof(TrackedPoseDriver));
+        camera.tag = "MainCamera";
         camera.transform.localPosition = new Vector3(0, 1.6f, 0);
         camera.transform.rotation = Quaternion.Euler(0, 45, 0);
         origin.GetComponent<XROrigin>().Camera = camera.GetComponent<Camera>();

@@ -203,7 +203,10 @@ public static partial class GameScene
         td.treeMat = mat;
     }
 
-    /// <summary>In galerieIxrilix: zoneGalerie (x 148..172, z 28..46, layer Ignore Raycast) and its sound and bloom.</summary>
+    /// <summary>
+    /// zoneGalerie in galerieIxrilix (x 148..172, z 28..46, layer Ignore Raycast); its sound and bloom
+    /// stand outside the hidden gallery, so that they start with the scene, while the player is there.
+    /// </summary>
     static void BuildGalleryAmbience(GameManager gm)
     {
         GameObject zone = Obj("zoneGalerie", gm.galerieIxrilix.transform, typeof(BoxCollider));
@@ -211,7 +214,7 @@ public static partial class GameScene
         zone.transform.position = OnGround(160, 37, 3);
         TriggerOf<BoxCollider>(zone).size = new Vector3(24, 8, 18);
 
-        GameObject amb = Obj("ambianceGalerie", gm.galerieIxrilix.transform, typeof(AudioSource), typeof(Volume), typeof(triggerIntoGallery));
+        GameObject amb = Obj("ambianceGalerie", null, typeof(AudioSource), typeof(Volume), typeof(triggerIntoGallery));
         amb.transform.position = OnGround(160, 37, 2);
         SourceOf(amb, Clip("galerie", 30f));
         var volume = amb.GetComponent<Volume>();

@@ -79,10 +79,10 @@ public static partial class GameScene
     }
 
     /// <summary>A scroll view whose content, top-left anchored, receives the list buttons.</summary>
-    static GameObject ScrollList(string name, Transform parent, string contentName)
+    static GameObject ScrollList(string name, Transform parent, string contentName, float height = 700)
     {
         GameObject scroll = Ui(name, parent, typeof(Image), typeof(ScrollRect));
-        Place(Rt(scroll), 0, -60, 1500, 700);
+        Place(Rt(scroll), 0, -60, 1500, height);
         GameObject viewport = Ui("viewport", scroll.transform, typeof(Image));
         Stretch(viewport);
         GameObject content = Ui(contentName, viewport.transform);
@@ -245,7 +245,8 @@ public static partial class GameScene
     static void BuildDessinsLayer(GameManager gm, Transform layer)
     {
         gm.percentSliderForDessins = Progress("percentSliderForDessins", layer, "Dessins", false);
-        gm.contentForDessins = ScrollList("scrollDessins", layer, "contentForDessins");
+        // Its viewport is shorter than a row of buttons (150 px, 15 px down), so a selection scrolls.
+        gm.contentForDessins = ScrollList("scrollDessins", layer, "contentForDessins", 150);
 
         GameObject detail = Panel("detailViewDessin", layer, "fond_detail");
         Place(Rt(detail), 0, -60, 1500, 700);

@@ -18,11 +18,13 @@ public class Host
 {
     public const float FrameTime = 1f / 60f;
     readonly TextWriter output;
+    readonly bool vr;
     bool quit;
 
     public Host(bool vr, bool mobile, TextWriter output)
     {
         this.output = output;
+        this.vr = vr;
         Engine.Reset();
         SimulatedInput.Reset();
         Engine.Output = output;
@@ -66,14 +68,16 @@ public class Host
             case "pad": Press(down => SimulatedInput.SetGamepad(w[1], down)); break;
             case "action": Press(down => SimulatedInput.SetAction(w[1], down)); break;
             case "hold":
+                float seconds = F(w[2]);
                 SimulatedInput.SetAction(w[1], true);
-                Wait(F(w[2]));
+                Wait(seconds);
                 SimulatedInput.SetAction(w[1], false);
                 Frame();
                 break;
             case "click": Pointer(w[1], ExecuteEvents.pointerClickHandler); break;
             case "enter": Pointer(w[1], ExecuteEvents.pointerEnterHandler); break;
             case "exit": Pointer(w[1], ExecuteEvents.pointerExitHandler); break;
+            case "drag": Drag(Find(w[1], true), new Vector2(F(w[2]), F(w[3]))); break;
             case "select":
                 EventSystem.current.SetSelectedGameObject(Find(w[1], true));
                 Frame();
@@ -112,6 +116,18 @@ public class Host
     void Pointer<T>(string name, ExecuteEvents.EventFunction<T> handler) where T : IEventSystemHandler
     {
         ExecuteEvents.Execute(Find(name, true), new PointerEventData(EventSystem.current), handler);
+        Frame();
+    }
+
+    /// <summary>Pointer down on the element's centre, dragged by offset screen pixels; it stays down.</summary>
+    void Drag(GameObject target, Vector2 offset)
+    {
+        var corners = new Vector3[4];
+        ((RectTransform)target.transform).GetWorldCorners(corners);
+        var data = new PointerEventData(EventSystem.current) { position = (corners[0] + corners[2]) * 0.5f };
+        ExecuteEvents.Execute(target, data, ExecuteEvents.pointerDownHandler);
+        data.position += offset;
+        ExecuteEvents.Execute(target, data, ExecuteEvents.dragHandler);
         Frame();
     }
 
@@ -177,7 +193,7 @@ public class Host
         Frame();
     }
 
-    /// <summary>The player's pose, then each active element under an active canvas.</summary>
+    /// <summary>The player's pose, then each active element under an active canvas (in VR, not the screen overlays).</summary>
     void Show()
     {
         Behaviour pose = UnityEngine.Object.FindAnyObjectByType<FirstPersonController>();
@@ -186,7 +202,8 @@ public class Host
         if (player != null)
             output.WriteLine("player " + player.position + " yaw " + player.eulerAngles.y.ToString("F1", CultureInfo.InvariantCulture));
         var seen = new HashSet<GameObject>();
-        foreach (Canvas canvas in UnityEngine.Object.FindObjectsByType<Canvas>(FindObjectsSortMode.None))
+        foreach (Canvas canvas in UnityEngine.Object.FindObjectsByType<Canvas>(FindObjectsSortMode.None)
+            .Where(c => !vr || c.renderMode != RenderMode.ScreenSpaceOverlay))
             foreach (Transform t in canvas.GetComponentsInChildren<Transform>())
             {
                 if (!seen.Add(t.gameObject)) continue;
@@ -197,6 +214,9 @@ public class Host
                     else if (c is Button button) output.WriteLine("button " + name + ": " + (button.interactable ? "interactable" : "disabled"));
                     else if (c is Slider slider) output.WriteLine("slider " + name + ": " + slider.value.ToString(CultureInfo.InvariantCulture) + "/" + slider.maxValue.ToString(CultureInfo.InvariantCulture));
                     else if (c is Image image && image.enabled && image.sprite != null) output.WriteLine("image " + name + ": " + image.sprite.name);
+                    else if (c is Animation animation && animation.enabled)
+                        foreach (AnimationState state in animation)
+                            if (state.enabled) output.WriteLine("animation " + name + ": " + state.clip.name);
                 }
             }
     }

@@ -44,6 +44,12 @@ public class CinematicTests
         toGallery.y = 0;
         Assert.True(Vector3.Angle(Game.Obj("PlayerCapsule").transform.forward, toGallery) < 1f);
 
+        // Walking in, the outside ambience goes and the gallery's sound rises; nothing failed on the way.
+        g.Do("walk 0 1 3", "wait 1");
+        Assert.True(Game.Find<triggerIntoGallery>().isInside && GM.volumeAmbiantMaster == 0);
+        Assert.Equal(0.75f * 0.75f, Game.Obj("ambianceGalerie").GetComponent<AudioSource>().volume, 3);
+        Assert.DoesNotContain("Exception", g.Out.ToString());
+
         g.Do("key escape", "wait 1", "click btnSave");
         g.Start(commands: Load);
         Assert.True(GM.ixrilixShow && !GM.cinematiqueIxrilix && On("galerieIxrilix") && GM.btnIxrilixIntoMap.GetComponent<Button>().interactable);

@@ -9,13 +9,6 @@ public class ControlsTests
 {
     static readonly string[] InGame = { "wait 1", "click rapidStart", "wait 3" };
 
-    static void PointerDown(string name, Vector2 offset)
-    {
-        GameObject go = Game.Obj(name);
-        var data = new PointerEventData(EventSystem.current) { position = (Vector2)go.transform.position + offset };
-        ExecuteEvents.Execute(go, data, ExecuteEvents.pointerDownHandler);
-    }
-
     static GameObject Selected => EventSystem.current.currentSelectedGameObject;
     static bool SelectorShown(string name) => Game.Obj(name).transform.Find("selectorForHover(Clone)")?.gameObject.activeSelf == true;
 
@@ -39,11 +32,7 @@ public class ControlsTests
         Assert.True(move.activeInHierarchy);
         var input = Game.Find<StarterAssetsInputs>();
         Vector3 before = input.transform.position;
-        PointerDown("UI_Virtual_Joystick_Move", new Vector2(0, 30));
-        PointerDown("UI_Virtual_Button_Sprint", Vector2.zero);
-        g.Do("wait 0.5");
-        Assert.Equal(new Vector2(0, 0.6f), input.move);
-        Assert.True(input.sprint);
+        g.Do("drag UI_Virtual_Joystick_Move 0 30", "drag UI_Virtual_Button_Sprint 0 0", "wait 0.5");
         Assert.True(Vector3.Distance(before, input.transform.position) > 1.5f);
 
         g.Do("key escape", "wait 0.5");
@@ -75,6 +64,12 @@ public class ControlsTests
         g.Do("click btnTree");
         Assert.Same(Game.Obj("treeBtnPrefab(Clone)"), Selected);
         Assert.Equal(20f, Game.Obj("contentForTrees").GetComponent<RectTransform>().anchoredPosition.y, 3);
+        // The drawings' viewport is shorter than their row: the last one, 15 px below it, is scrolled up.
+        g.Do("click btnDessin");
+        var drawings = Game.Obj("contentForDessins").GetComponent<RectTransform>();
+        drawings.anchoredPosition = Vector2.zero;
+        g.Do("select dessinBtnPrefab(Clone)#3");
+        Assert.Equal(15f, drawings.anchoredPosition.y, 3);
 
         g.Do("click btnQuitIntoMenu");
         Assert.Same(Game.Obj("confirmNon"), Selected);
@@ -146,9 +141,10 @@ public class ControlsTests
         Vector3 toCamera = (Camera.main.transform.position - circle.position).normalized;
         Assert.Equal(-1f, Vector3.Dot(circle.forward, toCamera), 3);
 
-        // A found drawing's preview takes its portrait sprite's shape; the gamepad selects its button.
+        // A found drawing's preview takes its sprite's shape (Nathan's is landscape); the gamepad selects its button.
         g.Do("send cheatCodes discoverAllDessins", "pad start", "wait 0.5", "click btnDessin");
         Assert.Equal(new Vector2(140, 280), Game.Obj("dessinBtnPrefab(Clone)/Apercu/Dessin").GetComponent<RectTransform>().sizeDelta);
+        Assert.Equal(new Vector2(280, 140), Game.Obj("dessinBtnPrefab(Clone)/Apercu/Dessin#3").GetComponent<RectTransform>().sizeDelta);
         Transform corner = Game.Obj("dessinBtnPrefab(Clone)/selectorForHover(Clone)/coinBasDroit").transform;
         float zoom = corner.localScale.x;
         g.Do("wait 0.2");

@@ -76,7 +76,7 @@ public class FindTests
     public void EnteringASculptureTriggerFindsIt()
     {
         using var g = Play("walk 1 0 3");
-        Assert.True(GM.sculptureNota.IsPlaying("newsculpt"));
+        Assert.Contains("animation nota/sculptureNota: newsculpt", g.Show());
         Assert.True(GM.m_Sculptures[0].isDiscovered && GM.stopCounter);
         Assert.Equal(1, GM.discoveredSculptures);
         Assert.InRange(GM.m_Sculptures[0].teleporterCollider.x, 110f, 112f);

@@ -163,10 +163,11 @@ public class GameTests
         Texture2D herbe = GM.terrain.terrainData.terrainLayers[0].diffuseTexture;
         Assert.Equal(new[] { 0.3f, 0.2f, 0.1f, 0.4f }, new[] { GM.volumeGlobal, GM.volumeAmbiant, GM.volumeFx, GM.volumeClips });
         Assert.Equal(4, QualitySettings.GetQualityLevel());
-        Assert.Equal((192f, 250f), (RenderSettings.fogStartDistance, RenderSettings.fogEndDistance));
-        Assert.Equal(250, Game.Find<CinemachineVirtualCamera>().m_Lens.FarClipPlane);
+        // Level 4 draws trees to 120 m: the fog ends there, starting 32 m before, and so does the view.
+        Assert.Equal((88f, 120f), (RenderSettings.fogStartDistance, RenderSettings.fogEndDistance));
+        Assert.Equal(120, Game.Find<CinemachineVirtualCamera>().m_Lens.FarClipPlane);
         Assert.Equal((8, 120, 4), (herbe.anisoLevel, Application.targetFrameRate, PlayerPrefs.GetInt("QualityLevel")));
         g.Do("slide sliderQuality 0");
-        Assert.Equal((64f, 2, 60), (RenderSettings.fogStartDistance, herbe.anisoLevel, Application.targetFrameRate));
+        Assert.Equal((64f, 150f, 2, 60), (RenderSettings.fogStartDistance, RenderSettings.fogEndDistance, herbe.anisoLevel, Application.targetFrameRate));
     }
 }

@@ -1,5 +1,6 @@
 // Stand-in for the engine's animation: AnimationCurve, legacy Animation with clips and AnimationEvents, Animator states.
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
@@ -125,7 +126,7 @@ namespace UnityEngine
         public float length => clip != null ? clip.length : 0f;
     }
 
-    public class Animation : Behaviour
+    public class Animation : Behaviour, IEnumerable
     {
         const double Epsilon = 1e-5;
         List<AnimationState> states = new List<AnimationState>();
@@ -146,6 +147,7 @@ namespace UnityEngine
         public AnimationState this[string name] => states.FirstOrDefault(s => s.name == name);
         public bool IsPlaying(string name) => this[name]?.enabled ?? false;
         public AnimationClip GetClip(string name) => this[name]?.clip;
+        public IEnumerator GetEnumerator() => states.ToArray().GetEnumerator();
 
         public void AddClip(AnimationClip clip, string newName)
         {

@@ -6,7 +6,8 @@ namespace UnityEngine
     public class Terrain : Behaviour
     {
         public TerrainData terrainData;
-        public float treeDistance = 5000f;
+        /// <summary>The current quality level's tree distance, as the terrain quality overrides give it.</summary>
+        public float treeDistance => QualitySettings.terrainTreeDistance;
     }
 
     public class TerrainLayer : Object
