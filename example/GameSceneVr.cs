@@ -15,11 +15,6 @@ public static partial class GameScene
     {
         GameObject origin = gm.XROrigin;
         origin.tag = "Player";
-        gm.playerVR.AddComponent<XRInputActions>().actions = new[]
-        {
-            gm.triggerSelectRight, gm.triggerSelectLeft, gm.triggerMenu,
-            gm.buttonA, gm.buttonB, gm.buttonX, gm.buttonY, gm.buttonMenu,
-        };
         var safety = gm.playerVR.AddComponent<XRSpawnSafety>();
         safety.xrOrigin = origin.GetComponent<Unity.XR.CoreUtils.XROrigin>();
         safety.cc = origin.GetComponent<CharacterController>();
@@ -77,12 +72,4 @@ public static partial class GameScene
         Text("texte", c.transform, text);
         return c.gameObject;
     }
-}
-
-/// <summary>Enables the rig's input actions while the rig is enabled, as XRI's InputActionManager does with its action assets.</summary>
-public class XRInputActions : MonoBehaviour
-{
-    public InputActionReference[] actions;
-    void OnEnable() { foreach (InputActionReference a in actions) a.action.Enable(); }
-    void OnDisable() { foreach (InputActionReference a in actions) a.action.Disable(); }
 }

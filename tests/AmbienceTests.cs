@@ -10,9 +10,6 @@ using static Game;
 /// <summary>Growing plant, ambience, drawing audio, drawings in the world (G16-G19); places in GameScene.cs's layout.</summary>
 public class AmbienceTests
 {
-    static Game Play(params string[] commands)
-        => new Game().Start(commands: new[] { "wait 1", "click Slot1", "wait 4" }.Concat(commands).ToArray());
-
     static bool On(string name) => Game.Obj(name).activeSelf;
     static AudioSource Audio(string name) => Game.Obj(name).GetComponent<AudioSource>();
     static string Options(string slider, float value) => "key escape|click btnOptions|slide " + slider + " " + value + "|key escape|wait 0.4";
@@ -100,7 +97,7 @@ public class AmbienceTests
     {
         using var g = new Game();
         g.Save(0, "{\"playerPosition\":{\"x\":165,\"y\":4.5,\"z\":52},\"playerRotation\":{\"x\":0,\"y\":1,\"z\":0,\"w\":0},\"ixrilixShow\":true}");
-        g.Start(commands: new[] { "wait 1", "click Slot1", "wait 4", "walk 0 1 3", "wait 1" });
+        g.Start(commands: Load).Do("walk 0 1 3", "wait 1");
         var bloom = (Bloom)Game.Find<triggerIntoGallery>().volume.profile.components[0];
         Assert.Equal((40f, 0.8f, 0.3f), (bloom.intensity.value, bloom.threshold.value, bloom.scatter.value));
         Assert.Equal(0f, GM.volumeAmbiantMaster);

@@ -8,7 +8,6 @@ using static Game;
 /// <summary>End of game (G14) and sculpture cinematics (G15); places in example/GameSceneCinematics.cs.</summary>
 public class CinematicTests
 {
-    static readonly string[] Load = { "wait 1", "click Slot1", "wait 4" };
     static readonly string[] AllFound = { "send cheatCodes discoverAllTrees", "send cheatCodes discoverAllDessins", "send cheatCodes discoverAllSculpt" };
     static Vector3 Player => Game.Obj("PlayerCapsule").transform.position;
 

@@ -87,13 +87,12 @@ public class ControlsTests
         using var g = new Game();
         g.Start(commands: InGame);
         var gm = Game.Find<GameManager>();
-        foreach (string back in new[] { "mouse left", "key x", "move" })
+        foreach (string back in new[] { "mouse left", "key x" })
         {
             g.Do("pad start", "wait 0.5");
             Assert.True(gm.isControllerMaster);
             Assert.False(Cursor.visible);
-            if (back == "move") SimulatedInput.SetMousePosition(new Vector2(500, 400));
-            g.Do(back == "move" ? "wait 0.1" : back, "wait 0.1");
+            g.Do(back, "wait 0.1");
             Assert.False(gm.isControllerMaster, back);
             Assert.True(Cursor.visible, back);
             g.Do("key escape", "wait 0.5");

@@ -9,9 +9,6 @@ using static Game;
 /// <summary>Walking and finding (G4, G6-G8, G12, G13), from the spawn (100, 2, 100) facing +z.</summary>
 public class FindTests
 {
-    static Game Play(params string[] commands)
-        => new Game().Start(commands: new[] { "wait 1", "click Slot1", "wait 4" }.Concat(commands).ToArray());
-
     static Vector3 Player => Game.Find<FirstPersonController>().transform.position;
 
     /// <summary>The clips of the one-shots heard while the command runs n times.</summary>

@@ -13,6 +13,12 @@ public sealed class Game : IDisposable
     public readonly string Dir = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
     public Host Host;
 
+    /// <summary>The title, Slot1, then the loading until the player is free.</summary>
+    public static readonly string[] Load = { "wait 1", "click Slot1", "wait 4" };
+
+    /// <summary>A new run entered through Slot1, then the commands.</summary>
+    public static Game Play(params string[] commands) => new Game().Start(commands: Load.Concat(commands).ToArray());
+
     public Game()
     {
         Directory.CreateDirectory(Dir);

@@ -9,11 +9,7 @@ using static Game;
 
 public class GameTests
 {
-    // Title, Slot1, then the loading and the second before the player is free.
-    static readonly string[] Enter = { "wait 1", "click Slot1", "wait 2.5" };
-    static Game Play() => new Game().Start(commands: Enter);
     static Vector3 PlayerPos => GM.GetComponent<MiniMap>().player.position;
-    static bool Active(string name) => Game.Obj(name).activeInHierarchy;
     static Button Btn(string name) => Game.Obj(name).GetComponent<Button>();
 
     [Fact]
@@ -34,7 +30,7 @@ public class GameTests
         g.Do("wait 1");
         Assert.False(GM.isInit);
         g.Do("wait 2");
-        Assert.True(!Active("loader") && Game.Obj("sliderLoader").GetComponent<Slider>().value == 100);
+        Assert.True(!On("loader") && Game.Obj("sliderLoader").GetComponent<Slider>().value == 100);
         // One detector per instance of a known kind: mesh copy for the oak, capsule for the pine.
         var detectors = Object.FindObjectsByType<treeInfo>(FindObjectsSortMode.None);
         Assert.Equal(3, detectors.Count(d => d.number == 0 && d.GetComponent<MeshCollider>()));
@@ -58,7 +54,7 @@ public class GameTests
         Vector3 pos = PlayerPos, vigie = GM.m_Sculptures[0].teleporterCollider;
         File.WriteAllText(g.SavePath(0), File.ReadAllText(g.SavePath(0)).Replace("\"ixrilixShow\":false", "\"ixrilixShow\":true"));
 
-        g.Start(commands: Enter);
+        g.Start(commands: Load);
         Assert.True(Vector3.Distance(pos, PlayerPos) < 0.01f);
         Assert.Equal(90, GM.GetComponent<MiniMap>().player.eulerAngles.y, 1);
         Assert.True(GM.m_Dessins[0].isDiscovered && GM.m_Sculptures[0].isDiscovered);
@@ -69,7 +65,7 @@ public class GameTests
         Vector2 uv = GM.GetComponent<MiniMap>().WorldToUV(GameScene.Spawn);
         Assert.Equal(255, ((Color32)fog.GetPixel((int)(uv.x * 128), (int)(uv.y * 128))).a);
         Assert.Equal(0, ((Color32)fog.GetPixel(5, 5)).a);
-        Assert.True(Active("galerieIxrilix"));
+        Assert.True(On("galerieIxrilix"));
         g.Do("key escape", "wait 0.4");
         string[] show = g.Show();
         Assert.Contains("slider header/percentSliderForAll: 2/9", show);
@@ -82,19 +78,19 @@ public class GameTests
     {
         using var g = Play();
         g.Do("key escape");
-        Assert.True(GM.isPause && Active("layerMap") && !Active("layerOptions") && !Btn("btnMap").interactable);
+        Assert.True(GM.isPause && On("layerMap") && !On("layerOptions") && !Btn("btnMap").interactable);
         Assert.True(GM.CanvasPause.GetComponent<Animation>().IsPlaying("pauseStart"));
         Assert.True(Cursor.visible && Cursor.lockState == CursorLockMode.None);
         g.Do("walk 0 1 0.5", "click btnOptions");
         Assert.True(Vector3.Distance(GameScene.Spawn, PlayerPos) < 0.01f);
-        Assert.True(Active("layerOptions") && !Active("layerMap") && Btn("btnMap").interactable);
+        Assert.True(On("layerOptions") && !On("layerMap") && Btn("btnMap").interactable);
         g.Do("key escape");
         Assert.True(GM.CanvasPause.activeSelf && GM.CanvasPause.GetComponent<Animation>().IsPlaying("pauseEnd"));
         g.Do("wait 0.4");
         Assert.False(GM.isPause || GM.CanvasPause.activeSelf);
         Assert.Equal(CursorLockMode.Locked, Cursor.lockState);
         g.Do("pad start");
-        Assert.True(GM.isPause && Active("layerMap"));
+        Assert.True(GM.isPause && On("layerMap"));
     }
 
     [Fact]

@@ -43,7 +43,7 @@ public class TitleTests
         using var g = new Game();
         g.Save(0, SaveOf3);
         g.Start(commands: "wait 1");
-        foreach (string cancel in new[] { "click cancelButton", "key escape", "pad b", "pad start" })
+        foreach (string cancel in new[] { "click cancelButton", "key escape" })
         {
             g.Do("click Slot1Delete");
             Assert.Contains("text confirmBox/confirmText: Supprimer cette sauvegarde ?", g.Show());

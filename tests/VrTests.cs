@@ -14,7 +14,7 @@ public class VrTests
     {
         var g = new Game();
         if (save != null) g.Save(0, save);
-        return g.Start(vr: true, commands: new[] { "wait 1", "click Slot1", "wait 4" });
+        return g.Start(vr: true, commands: Load);
     }
 
     static Transform Rig => Game.Obj("XROrigin").transform;

@@ -1,4 +1,5 @@
-// Stand-in for the Cinemachine package: a virtual camera whose pose and lens drive the main camera.
+// Stand-in for the Cinemachine package: a virtual camera that puts the main camera at its Follow target's
+// pose (turned to LookAt) and gives it its lens's far clip plane.
 using UnityEngine;
 
 namespace Unity.Cinemachine

@@ -122,7 +122,7 @@ namespace UnityEngine.InputSystem
         internal static readonly List<InputAction> all = new List<InputAction>();
 
         float value;
-        int pressFrame = -1, releaseFrame = -1;
+        int releaseFrame = -1;
 
         public InputAction(string name = null)
         {
@@ -146,8 +146,7 @@ namespace UnityEngine.InputSystem
         {
             if (down == value >= 0.5f) return;
             value = down ? 1f : 0f;
-            if (down) pressFrame = Time.frameCount;
-            else releaseFrame = Time.frameCount;
+            if (!down) releaseFrame = Time.frameCount;
             if (!enabled) return;
             if (down) { Fire(started); Fire(performed); }
             else Fire(canceled);
@@ -194,12 +193,6 @@ namespace UnityEngine.InputSystem
         {
             ButtonControl b = Mouse.current.Button(button);
             pending.Add(() => b.Apply(down ? 1f : 0f));
-        }
-
-        public static void SetMousePosition(Vector2 position)
-        {
-            Vector2Control p = Mouse.current.position;
-            pending.Add(() => p.value = position);
         }
 
         /// <summary>Presses or releases a gamepad control by name; the first call connects the gamepad.</summary>

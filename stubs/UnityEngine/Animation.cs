@@ -237,8 +237,7 @@ namespace UnityEngine
 
     public struct AnimatorStateInfo
     {
-        internal int m_Name, m_Path;
-        internal float m_NormalizedTime, m_Length, m_Speed;
+        internal float m_NormalizedTime;
         public float normalizedTime => m_NormalizedTime;
     }
 
@@ -298,7 +297,6 @@ namespace UnityEngine
             State s = states[current];
             return new AnimatorStateInfo
             {
-                m_Name = s.hash, m_Path = s.pathHash, m_Length = s.length, m_Speed = speed,
                 m_NormalizedTime = s.length > 0 ? (float)(position / s.length) : 0f,
             };
         }

@@ -8,14 +8,14 @@ namespace UnityEngine
 
     public sealed class AudioClip : Object
     {
-        int sampleCount, channelCount, sampleRate;
+        int sampleCount, sampleRate;
 
         AudioClip() { }
 
         public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
         {
             if (lengthSamples <= 0 || channels <= 0 || frequency <= 0) throw new ArgumentException("Samples, channels and frequency must be positive");
-            return new AudioClip { name = name, sampleCount = lengthSamples, channelCount = channels, sampleRate = frequency };
+            return new AudioClip { name = name, sampleCount = lengthSamples, sampleRate = frequency };
         }
 
         public float length => sampleRate > 0 ? (float)sampleCount / sampleRate : 0f;

@@ -105,12 +105,10 @@ namespace UnityEngine
                 destroyQueue.Remove(entry);
                 if (entry.obj) DestroyNow(entry.obj);
             }
-            InputEndFrame();
         }
 
         static partial void InputBeginFrame();
         static partial void PhysicsStep();
-        static partial void InputEndFrame();
 
         static List<Component> RunningComponents()
             => SceneObjects().Where(g => g.activeInHierarchy).SelectMany(g => g.components.ToArray()).ToList();

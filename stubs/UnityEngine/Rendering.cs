@@ -112,7 +112,6 @@ namespace UnityEngine
             (RenderTextureFormat.R8, GraphicsFormat.R8_UNorm), (RenderTextureFormat.RHalf, GraphicsFormat.R16_SFloat),
             (RenderTextureFormat.RFloat, GraphicsFormat.R32_SFloat), (RenderTextureFormat.Depth, GraphicsFormat.None),
         };
-        [NonSerialized] bool created;
 
         public static RenderTexture active { get; set; }
         public int depth { get; set; }
@@ -125,9 +124,6 @@ namespace UnityEngine
         }
         /// <summary>Stand-in: the colour the texture holds, set by GL.Clear and carried over by a plain Blit.</summary>
         public Color storedColor { get; internal set; }
-        /// <summary>Stand-in: the source and material of the last Graphics.Blit into this texture.</summary>
-        public Texture lastBlitSource { get; internal set; }
-        public Material lastBlitMaterial { get; internal set; }
 
         RenderTexture() { }
         public RenderTexture(int width, int height, int depth) : this(width, height, depth, RenderTextureFormat.ARGB32) { }
@@ -141,8 +137,8 @@ namespace UnityEngine
             graphicsFormat = format;
         }
 
-        public bool Create() => created = true;
-        public void Release() => created = false;
+        public bool Create() => true;
+        public void Release() { }
     }
 
     public sealed class Sprite : Object
@@ -201,9 +197,7 @@ namespace UnityEngine
 
     public class MeshFilter : Component
     {
-        [NonSerialized] bool ownsMesh;
-        Mesh sharedMeshField;
-        public Mesh sharedMesh { get => sharedMeshField; set { sharedMeshField = value; ownsMesh = false; } }
+        public Mesh sharedMesh { get; set; }
     }
 
     public class Renderer : Component
@@ -352,13 +346,11 @@ namespace UnityEngine
 
     public static class Graphics
     {
-        /// <summary>Nothing is drawn: dest records the source and material; without a material it takes the source's colour.</summary>
+        /// <summary>Nothing is drawn: without a material, dest takes the source's colour.</summary>
         public static void Blit(Texture source, RenderTexture dest) => Blit(source, dest, null);
         public static void Blit(Texture source, RenderTexture dest, Material mat, int pass = -1)
         {
             if (!dest) return;
-            dest.lastBlitSource = source;
-            dest.lastBlitMaterial = mat;
             if (!mat && source is RenderTexture rt) dest.storedColor = rt.storedColor;
         }
     }
