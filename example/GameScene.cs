@@ -279,7 +279,7 @@ public static partial class GameScene
     /// <summary>
     /// The XR rig: inactive outside VR, as Init leaves it, but present, since GameManager.OnEnable
     /// reads the interactors and the actions. Its XROrigin stands at the spawn, which Start reads as
-    /// the starting point.
+    /// the starting point in VR.
     /// </summary>
     static void BuildXR(GameManager gm, bool vr)
     {

@@ -258,6 +258,7 @@ public class CinematiqueController : MonoBehaviour
                     cEu.x = pitch;
                     cEu.y = 0;
                     cEu.z = 0;
+                    playerCamera.localEulerAngles = cEu;
                 }
             }
             else

@@ -27,6 +27,12 @@ public class FogPainter : MonoBehaviour
         ClearRT(mapRTT);
     }
 
+    void OnDestroy()
+    {
+        // Le RTT temporaire est détruit avec l'objet
+        Destroy(tempRT);
+    }
+
     void Update()
     {
         // Convertir la position du personnage en UV

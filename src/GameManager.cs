@@ -337,13 +337,13 @@ public class GameManager : MonoBehaviour
         {
             loader = loaderXR;
             imageVignette.gameObject.SetActive(false);
-            playerStartPos = GetComponent<MiniMap>().player.transform.position;
-            playerStartRot = GetComponent<MiniMap>().player.transform.rotation;
+            playerStartPos = XROrigin.transform.position;
+            playerStartRot = XROrigin.transform.rotation;
         }
         else
         {
-            playerStartPos = XROrigin.transform.position;
-            playerStartRot = XROrigin.transform.rotation;
+            playerStartPos = GetComponent<MiniMap>().player.transform.position;
+            playerStartRot = GetComponent<MiniMap>().player.transform.rotation;
 
             galerieIxrilix.GetComponentInChildren<XROrigin>().enabled = false;
             galerieIxrilix.GetComponentInChildren<TrackedPoseDriver>().enabled = false;
@@ -609,7 +609,7 @@ public class GameManager : MonoBehaviour
                     );
 
                     // On prend directement la transform du collider
-                    Transform meshColliderTransform = tree_prefab.GetComponentInChildren<MeshCollider>().transform;
+                    Transform meshColliderTransform = meshCollider.transform;
 
                     // Calcul du scale intermédiaire
                     Vector3 intermediateTreeLocalScale = new Vector3(
@@ -1033,7 +1033,7 @@ public class GameManager : MonoBehaviour
             }
         }
 
-        if (Keyboard.current.escapeKey.wasReleasedThisFrame || (Gamepad.current != null && Gamepad.current.startButton.wasReleasedThisFrame))
+        if ((Keyboard.current != null && Keyboard.current.escapeKey.wasReleasedThisFrame) || (Gamepad.current != null && Gamepad.current.startButton.wasReleasedThisFrame))
         {
             PauseMenu();
         }
@@ -1129,7 +1129,7 @@ public class GameManager : MonoBehaviour
 
             // pour l'affichage des arbre dan sles menus
             if ((!isMobile && !wasPause) && enableZoom && (Mouse.current.leftButton.wasReleasedThisFrame || (Gamepad.current != null && Gamepad.current.aButton.wasReleasedThisFrame))
-                || (isMobile && Keyboard.current.eKey.wasReleasedThisFrame))
+                || (isMobile && Keyboard.current != null && Keyboard.current.eKey.wasReleasedThisFrame))
             {
                 showTree();
             }
@@ -2243,11 +2243,12 @@ public class GameManager : MonoBehaviour
     public SaveData LoadGame()
     {
         string path = Application.persistentDataPath + "/save_" + slotSave + ".json";
-        // A missing file means a new game, and Init then skips every restore step.
+        // A missing or damaged file means a new game, and Init then skips every restore step.
         if (!File.Exists(path)) return null;
 
         string json = File.ReadAllText(path);
-        return JsonUtility.FromJson<SaveData>(json);
+        try { return JsonUtility.FromJson<SaveData>(json); }
+        catch (System.ArgumentException) { return null; }
     }
 
 }

@@ -15,7 +15,9 @@ public class GetColliderTPAuto : MonoBehaviour
             return;
         
         // Existing entries are dropped so repeated starts never leave colliders that no longer
-        // belong to the list.
+        // belong to the list. The area is disabled meanwhile, so it registers again with the new
+        // colliders.
+        TPA.enabled = false;
         TPA.colliders.Clear();
         List<Collider> tous = new List<Collider>();
 
@@ -33,5 +35,6 @@ public class GetColliderTPAuto : MonoBehaviour
         }
 
         TPA.colliders.AddRange(tous);
+        TPA.enabled = true;
     }
 }

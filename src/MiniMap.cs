@@ -100,19 +100,19 @@ public class MiniMap : MonoBehaviour
             int w = fogTextureToLoad.width;
             int h = fogTextureToLoad.height;
 
-            for (int y = 0; y < h; y++)
+            for (int y = 0; y < sizeMap; y++)
             {
-                for (int x = 0; x < w; x++)
+                for (int x = 0; x < sizeMap; x++)
                 {
-                    // The loaded texture is indexed with its own width, so it must match sizeMap
-                    // for pixels to line up.
-                    int loadIndex = y * w + x;
+                    // The loaded texture is sampled at the same place, so a save made at another
+                    // resolution still lines up.
+                    int loadIndex = y * h / sizeMap * w + x * w / sizeMap;
                     
                     // Alpha is a byte here, so any alpha of 1 or more counts as explored.
                     if (loadedPixels[loadIndex].a > 0.5f)
-                        pixels[loadIndex] = new Color32(255, 255, 255, 255);
-                    else if (y == 0 || x == 0 || y == h || x == w)
-                        pixels[loadIndex] = new Color32(255, 255, 255, 8);
+                        pixels[y * sizeMap + x] = new Color32(255, 255, 255, 255);
+                    else if (y == 0 || x == 0 || y == sizeMap - 1 || x == sizeMap - 1)
+                        pixels[y * sizeMap + x] = new Color32(255, 255, 255, 8);
                 }
             }
         }

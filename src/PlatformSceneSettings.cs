@@ -71,7 +71,7 @@ public class PlatformSceneSettings : MonoBehaviour
     void ApplyRenderingLayersToSceneObjects(LayerMask realtimeLayers)
     {
         // Inactive renderers are included so hidden objects are set up too.
-        Renderer[] renderers = FindObjectsByType<Renderer>(FindObjectsInactive.Include);
+        Renderer[] renderers = FindObjectsByType<Renderer>(FindObjectsInactive.Include, FindObjectsSortMode.None);
         int changed = 0;
 
         foreach (Renderer r in renderers)
@@ -111,7 +111,7 @@ public class PlatformSceneSettings : MonoBehaviour
             lightData = light.gameObject.AddComponent<UniversalAdditionalLightData>();
         }
 
-        lightData.renderingLayers = renderingLayers;
+        lightData.renderingLayers = (uint)renderingLayers;
         
         // C'est la variable de culling qui permet de choisir de l'objet seranet affecté par
         // la lumiere. Seulement pour les lumieres runtimes apparement

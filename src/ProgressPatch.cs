@@ -32,12 +32,12 @@ public class ProgressPatch : MonoBehaviour
             if (slider.value > 0f && slider.value != slider.maxValue)
             {
                 float lolp = slider.value / slider.maxValue * 100f;
-                // Above 0.75% the value is floored, so 99.9 shows 99; tiny values round up, so a
+                // From 1% the value is floored, so 99.9 shows 99; smaller values round up, so a
                 // non-empty bar never shows 0.
-                if (lolp >= 0.75f)
+                if (lolp >= 1f)
                     p = Mathf.FloorToInt(lolp);
                 else if (lolp > 0.25f)
-                    p = Mathf.RoundToInt(lolp);
+                    p = Mathf.CeilToInt(lolp);
                 else
                     p = Mathf.CeilToInt(lolp);
             }

@@ -41,7 +41,7 @@ public class ReinitialiseurGlobal : MonoBehaviour
     }
 
     /// <summary>
-    /// Requires plante and triggerProximite to be set; this path does not check them.
+    /// Requires plante to be set; this path does not check it.
     /// </summary>
     void ReinitialiserPlante()
     {
@@ -108,7 +108,8 @@ public class ReinitialiseurGlobal : MonoBehaviour
             // Also resets the target to the far end, which matters when the direction is reversed.
             anp.ReinitialiserProgression();
             
-            triggerProximite.GetComponent<fogController>().newFogActive = false;
+            if (triggerProximite != null)
+                triggerProximite.GetComponent<fogController>().newFogActive = false;
         }
     }
 

@@ -210,9 +210,9 @@ public class Starter : MonoBehaviour
             SaveData data = null;
             if (System.IO.File.Exists(path))
             {
-                // An existing file with invalid JSON makes FromJson throw and stops the coroutine,
-                // so later slots stay in their loading state.
-                data = JsonUtility.FromJson<SaveData>(System.IO.File.ReadAllText(path));
+                // An existing file with invalid JSON shows as a new game.
+                try { data = JsonUtility.FromJson<SaveData>(System.IO.File.ReadAllText(path)); }
+                catch (ArgumentException) { }
                 if (data != null) isEmpty = false;
             }
 

@@ -71,8 +71,8 @@ public class ZoneDePousse : MonoBehaviour
         // The player is whichever child of the active rig carries the CharacterController; if none
         // is found, EstLeJoueur falls back to the "Player" tag.
         GameObject joueurObj = GM.isVR
-            ? GM.playerVR.GetComponentInChildren<CharacterController>().gameObject
-            : GM.playerScreen.GetComponentInChildren<CharacterController>().gameObject;
+            ? GM.playerVR.GetComponentInChildren<CharacterController>()?.gameObject
+            : GM.playerScreen.GetComponentInChildren<CharacterController>()?.gameObject;
         if (joueurObj != null)
         {
             joueur = joueurObj.transform;

@@ -27,9 +27,8 @@ public class activateObjects : MonoBehaviour
 
     private void CheckPlayerAlreadyInside()
     {
-        // The box is the collider's world-space bounds turned by the object's rotation, so it can
-        // reach beyond a rotated collider.
-        Collider[] colliders = Physics.OverlapBox(triggerCollider.bounds.center, triggerCollider.bounds.extents, transform.rotation);
+        // The box is the collider's world-space bounds, which are axis-aligned.
+        Collider[] colliders = Physics.OverlapBox(triggerCollider.bounds.center, triggerCollider.bounds.extents, Quaternion.identity);
         foreach (Collider c in colliders)
         {
             if (c.gameObject.layer == 6)

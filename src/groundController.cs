@@ -255,10 +255,10 @@ public class groundController : MonoBehaviour
         }
 
         // URP Lit shaders expose "_BaseMap"; "_MainTex" is the fallback name.
-        Texture tex = rend.material.GetTexture("_BaseMap");
+        Texture tex = rend.sharedMaterial.GetTexture("_BaseMap");
         if (tex == null)
         {
-            tex = rend.material.GetTexture("_MainTex");
+            tex = rend.sharedMaterial.GetTexture("_MainTex");
         }
 
         return tex as Texture2D;

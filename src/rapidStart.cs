@@ -10,7 +10,7 @@ public class rapidStart : MonoBehaviour
     public float timer;
     void Update()
     {
-        if(timer < 50)
+        if(timer < 120)
         {
             timer += Time.deltaTime;
             if(timer >= 120) //start at 2 minutes

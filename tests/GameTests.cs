@@ -71,6 +71,14 @@ public class GameTests
         Assert.Contains("slider header/percentSliderForAll: 2/9", show);
         Assert.Contains("text buttonScluptForMap(Clone)/Label: La Vigie", show);
         Assert.Contains("button carte_vide_pour_player/btnIxrilixIntoMap: disabled", show);
+
+        // A map of another resolution is read at the same places.
+        g.Start(commands: new[] { "wait 1", "click Slot1", "wait 1" });
+        GM.GetComponent<MiniMap>().mapResolution = MiniMap.MapResolution._64;
+        g.Do("wait 3");
+        fog = GM.GetComponent<MiniMap>().fogTexture;
+        Assert.Equal(255, ((Color32)fog.GetPixel((int)(uv.x * 64), (int)(uv.y * 64))).a);
+        Assert.DoesNotContain("Exception", g.Out.ToString());
     }
 
     [Fact]

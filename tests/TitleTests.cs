@@ -26,15 +26,17 @@ public class TitleTests
     }
 
     [Fact]
-    public void AFileThatIsNotJsonStopsTheFilling()
+    public void AFileThatIsNotJsonShowsAndStartsAsANewGame()
     {
         using var g = new Game();
         g.Save(1, "not json");
-        string log = g.Start(commands: "wait 1").Out.ToString();
-        Assert.Contains("Exception: ArgumentException", log);
+        g.Start(commands: "wait 1");
         string[] show = g.Show();
-        Assert.Contains("text Slot1/Label: Nouvelle partie", show);
-        Assert.Contains("text Slot3/Label: Chargement...", show);
+        Assert.Contains("text Slot2/Label: Nouvelle partie", show);
+        Assert.Contains("text Slot3/Label: Nouvelle partie", show);
+        g.Do("click Slot2", "wait 5");
+        Assert.True(!Game.GM.isInit && !Game.On("loader"));
+        Assert.DoesNotContain("Exception", g.Out.ToString());
     }
 
     [Fact]
@@ -69,10 +71,14 @@ public class TitleTests
     }
 
     [Fact]
-    public void QuickStartLoadsTheGameScene()
+    public void QuickStartLoadsTheGameSceneOnClickOrAfterTwoMinutes()
     {
         using var g = new Game();
         g.Start(commands: new[] { "wait 1", "click rapidStart", "wait 1.5" });
+        Assert.Equal(1, SceneManager.GetActiveScene().buildIndex);
+        g.Start(commands: "wait 119");
+        Assert.Equal(0, SceneManager.GetActiveScene().buildIndex);
+        g.Do("wait 2");
         Assert.Equal(1, SceneManager.GetActiveScene().buildIndex);
     }
 

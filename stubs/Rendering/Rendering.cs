@@ -66,7 +66,7 @@ namespace UnityEngine.Rendering.Universal
 
     public class UniversalAdditionalLightData : MonoBehaviour
     {
-        public int renderingLayers = 1;
+        public uint renderingLayers = 1;
     }
 }
 

@@ -78,7 +78,7 @@ namespace UnityEngine
 
         public static T FindAnyObjectByType<T>() where T : Object => FindAll<T>(false).FirstOrDefault();
         public static T[] FindObjectsByType<T>(FindObjectsSortMode sortMode) where T : Object => FindAll<T>(false).ToArray();
-        public static T[] FindObjectsByType<T>(FindObjectsInactive inactive, FindObjectsSortMode sortMode = FindObjectsSortMode.None) where T : Object
+        public static T[] FindObjectsByType<T>(FindObjectsInactive inactive, FindObjectsSortMode sortMode) where T : Object
             => FindAll<T>(inactive == FindObjectsInactive.Include).ToArray();
 
         static IEnumerable<T> FindAll<T>(bool includeInactive) where T : Object
