@@ -1527,10 +1527,10 @@ public class GameManager : MonoBehaviour
             icon.SetActive(true);
 
             // Position : point d'impact + offset
-            Vector3 directionToCamera = controllerTransform.forward.normalized;
+            Vector3 rayDirection = controllerTransform.forward.normalized;
             // Pulls the icon back along the ray by iconOffset so it sits in front of the hit
             // surface.
-            icon.transform.position = hit.point - (directionToCamera * iconOffset);
+            icon.transform.position = hit.point - (rayDirection * iconOffset);
 
             // Rotation : icône tourne toujours vers la caméra en Y seulement
             Vector3 toCamera = (cameraXR.transform.position - icon.transform.position);
@@ -1725,11 +1725,11 @@ public class GameManager : MonoBehaviour
         }
         else
         {
-            Transform playerPos = m_Sculptures[idToTeleport].sculpture.transform;
+            Transform sculptureTransform = m_Sculptures[idToTeleport].sculpture.transform;
             playerTransform.position = m_Sculptures[idToTeleport].teleporterCollider;
 
             // Flattened so the player turns only around Y and is never tilted.
-            Vector3 dir = playerPos.position - playerTransform.position;
+            Vector3 dir = sculptureTransform.position - playerTransform.position;
             dir.y = 0; // On ignore la composante verticale
             if (dir != Vector3.zero)
             {
@@ -1737,9 +1737,9 @@ public class GameManager : MonoBehaviour
             }
             if (m_Sculptures[idToTeleport].activateObjects.Length != 0)
             {
-                foreach(activateObjects tmp in m_Sculptures[idToTeleport].activateObjects)
+                foreach(activateObjects activator in m_Sculptures[idToTeleport].activateObjects)
                 {
-                    tmp.forceActivate();
+                    activator.forceActivate();
                 }
             }
         }
@@ -2155,8 +2155,8 @@ public class GameManager : MonoBehaviour
         confirmBox.SetActive(true);
         // The prompt warns about unsaved progress only when a find has happened since the last
         // save.
-        string isSave = isSaved ? "" : " sans sauvegarder";
-        confirmBoxText.text = "Quitter le jeu" + isSave + " ?";
+        string unsavedWarning = isSaved ? "" : " sans sauvegarder";
+        confirmBoxText.text = "Quitter le jeu" + unsavedWarning + " ?";
         confirmOui.SetActive(true);
         confirmOui.GetComponent<Button>().onClick.RemoveAllListeners();
         confirmOui.GetComponent<Button>().onClick.AddListener(QuitGameDone);

@@ -31,15 +31,15 @@ public class ProgressPatch : MonoBehaviour
             int p = slider.value == slider.maxValue ? 100 : 0;
             if (slider.value > 0f && slider.value != slider.maxValue)
             {
-                float lolp = slider.value / slider.maxValue * 100f;
+                float percent = slider.value / slider.maxValue * 100f;
                 // From 1% the value is floored, so 99.9 shows 99; smaller values round up, so a
                 // non-empty bar never shows 0.
-                if (lolp >= 1f)
-                    p = Mathf.FloorToInt(lolp);
-                else if (lolp > 0.25f)
-                    p = Mathf.CeilToInt(lolp);
+                if (percent >= 1f)
+                    p = Mathf.FloorToInt(percent);
+                else if (percent > 0.25f)
+                    p = Mathf.CeilToInt(percent);
                 else
-                    p = Mathf.CeilToInt(lolp);
+                    p = Mathf.CeilToInt(percent);
             }
             textValue.text = labelToAdd + " " + p.ToString() + "%";
         }

@@ -2,20 +2,20 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 public class ResettableOnScreenButton : MonoBehaviour
 {
-    UIVirtualButton uivj;
+    UIVirtualButton uivb;
 
     void Start()
     {
-        uivj = GetComponent<UIVirtualButton>();
+        uivb = GetComponent<UIVirtualButton>();
     }
 
     public void ResetButton()
     {
         PointerEventData eventData = new PointerEventData(EventSystem.current);
-        if (uivj != null)
+        if (uivb != null)
         {
             // A synthetic pointer-up releases a button stuck pressed.
-            uivj.OnPointerUp(eventData);
+            uivb.OnPointerUp(eventData);
         }
     }
 }

@@ -35,16 +35,16 @@ public class VisualizerScaler : MonoBehaviour
         RenderTexture oldRT = img.texture as RenderTexture;
 
         // Créer une nouvelle RenderTexture au même format que l'ancienne
-        RenderTexture rt2 = new RenderTexture(viewSizeProg, viewSizeProg, oldRT.depth, oldRT.graphicsFormat);
-        rt2.filterMode = oldRT.filterMode;
-        rt2.wrapMode = oldRT.wrapMode;
+        RenderTexture newRT = new RenderTexture(viewSizeProg, viewSizeProg, oldRT.depth, oldRT.graphicsFormat);
+        newRT.filterMode = oldRT.filterMode;
+        newRT.wrapMode = oldRT.wrapMode;
         if (!GM.isMobile)
-            rt2.antiAliasing = 8;
-        rt2.Create();
+            newRT.antiAliasing = 8;
+        newRT.Create();
 
         // Appliquer la nouvelle RenderTexture
-        img.texture = rt2;
-        treeCamera.targetTexture = rt2;
+        img.texture = newRT;
+        treeCamera.targetTexture = newRT;
         // Releases the old texture only after camera and image point at the new one.
         oldRT.Release();
 

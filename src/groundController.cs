@@ -95,13 +95,13 @@ public class groundController : MonoBehaviour
             controller.SprintSpeed = sprintSpeed;
         }
         // 0 is a walking step, 1 the frame the player leaves the ground, 2 the frame they land.
-        int isFootstep = 0;
+        int footstepKind = 0;
         if (!controller.Grounded)
         {
             if (isGrounded == true)
             {
                 isGrounded = false;
-                isFootstep = 1;
+                footstepKind = 1;
             }
             else
             {
@@ -114,22 +114,22 @@ public class groundController : MonoBehaviour
         {
             if (isGrounded == false)
             {
-                isFootstep = 2;
+                footstepKind = 2;
                 isGrounded = true;
             }
         }
 
         distance = Vector3.Distance(lastFootstepPos, transform.position);
-        if (distance > footstepDistance || isFootstep > 0)
+        if (distance > footstepDistance || footstepKind > 0)
         {
             // Only walking steps move the distance origin; takeoff and landing sounds leave it in
             // place.
-            if (isFootstep == 0)
+            if (footstepKind == 0)
             {
                 lastFootstepPos = transform.position;
             }
 
-            if (isFootstep != 1) //on ne cherche pas la texture si ça vient d'un jump
+            if (footstepKind != 1) //on ne cherche pas la texture si ça vient d'un jump
             {
                 UpdateSurface();
             }
@@ -160,7 +160,7 @@ public class groundController : MonoBehaviour
                 }
             }
 
-            if (isFootstep == 1 && entry.footstepJump != null)
+            if (footstepKind == 1 && entry.footstepJump != null)
             {
                 // A 0.5 s cooldown stops jump and landing sounds from stacking when grounding
                 // flickers.
@@ -170,7 +170,7 @@ public class groundController : MonoBehaviour
                     delayPlayJump = 0.5f;
                 }
             }
-            else if (isFootstep == 2 && entry.footstepGround != null)
+            else if (footstepKind == 2 && entry.footstepGround != null)
             {
                 if(delayPlayGround <= 0)
                 {
@@ -178,7 +178,7 @@ public class groundController : MonoBehaviour
                     delayPlayGround = 0.5f;
                 }
             }
-            else if (isFootstep == 0)
+            else if (footstepKind == 0)
             {
                 AudioClip clip = GetRandomFootstep(entry.footstepSounds);
                 if (clip != null)
