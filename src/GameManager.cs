@@ -1047,7 +1047,7 @@ public class GameManager : MonoBehaviour
         if (!isPause)
         {
             // Affiche les infos sur l'arbre pointé
-            Ray ray = (Camera.main).ViewportPointToRay(new Vector3(0.5f, 0.5f, 0));
+            Ray ray = Camera.main.ViewportPointToRay(new Vector3(0.5f, 0.5f, 0));
             RaycastHit hit;
             // Turns the layer index into a single-bit mask.
             int layerMask = 1 << LayerMask.NameToLayer("TreeInfo");
@@ -1453,7 +1453,7 @@ public class GameManager : MonoBehaviour
         treePointedRight = treeCollider.number;
 
         // The old icon is destroyed here, so CreateOrReplaceIcon then receives null.
-        if ((iconRight != null)) { 
+        if (iconRight != null) { 
             Destroy(iconRight);
             iconRight = null;
         }
@@ -1462,7 +1462,7 @@ public class GameManager : MonoBehaviour
     void OnHoverExitedRight(HoverExitEventArgs args)
     {
         treePointedRight = -1;
-        if ((iconRight != null))
+        if (iconRight != null)
         {
             Destroy(iconRight);
             iconRight = null;
@@ -1476,7 +1476,7 @@ public class GameManager : MonoBehaviour
         if (treeCollider == null) return;
         treePointedLeft = treeCollider.number;
 
-        if ((iconLeft != null))
+        if (iconLeft != null)
         {
             Destroy(iconLeft);
             iconLeft = null;
@@ -1486,7 +1486,7 @@ public class GameManager : MonoBehaviour
     void OnHoverExitedLeft(HoverExitEventArgs args)
     {
         treePointedLeft = -1;
-        if ((iconLeft != null))
+        if (iconLeft != null)
         {
             Destroy(iconLeft);
             iconLeft = null;
@@ -2040,7 +2040,7 @@ public class GameManager : MonoBehaviour
             sprintUiMobile.ResetButton();
             // A non-secure reset sets a request, so the next Update resets again with isSecure
             // true and clears it. The sticks get reset on two consecutive frames.
-            requestResetController = isSecure ? false : true; 
+            requestResetController = !isSecure;
         }
     }
     void SetLayerRecursively(GameObject obj, int newLayer)

@@ -36,8 +36,6 @@ public class ProgressPatch : MonoBehaviour
                 // non-empty bar never shows 0.
                 if (percent >= 1f)
                     p = Mathf.FloorToInt(percent);
-                else if (percent > 0.25f)
-                    p = Mathf.CeilToInt(percent);
                 else
                     p = Mathf.CeilToInt(percent);
             }

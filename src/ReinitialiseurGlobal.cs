@@ -127,7 +127,7 @@ public class ReinitialiseurGlobal : MonoBehaviour
     }
 
     // Coroutine qui réactive le collider après une frame
-    System.Collections.IEnumerator ReactiverApresFrame(Collider col)
+    IEnumerator ReactiverApresFrame(Collider col)
     {
         yield return null; // attend la frame suivante
         col.enabled = true;

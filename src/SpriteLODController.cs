@@ -43,7 +43,7 @@ public class SpriteLODController : MonoBehaviour
         {
             targetRenderer.material.SetTexture("_MainTex", dessinSprite.texture);
             Texture tex = targetRenderer.material.GetTexture("_MainTex");
-            float aspect = (float)tex.width / (float)tex.height;
+            float aspect = (float)tex.width / tex.height;
             targetRenderer.material.SetFloat("_Aspect", aspect);
         }
         else

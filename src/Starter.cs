@@ -117,7 +117,7 @@ public class Starter : MonoBehaviour
         // contains the slider.
         vignette = canvasLoader.transform.GetChild(0).GetComponent<MeshRenderer>().material;
         vignette.color = new Color(0, 0, 0, 0);
-        sliderLoader = canvasLoader.transform.GetChild(2).transform.GetChild(0).GetComponent<Slider>();
+        sliderLoader = canvasLoader.transform.GetChild(2).GetChild(0).GetComponent<Slider>();
         sliderLoader.value = 0;
         canvasLoader.SetActive(false);
 

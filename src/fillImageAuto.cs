@@ -21,7 +21,7 @@ public class fillImageAuto : MonoBehaviour
     {
         if(GetComponent<Image>().sprite != null && GetComponent<Image>().sprite.texture.width > 0 && GetComponent<Image>().sprite.texture.height > 0 )
         {
-            if ((float)GetComponent<Image>().sprite.texture.width / (float)GetComponent<Image>().sprite.texture.height > 1)
+            if ((float)GetComponent<Image>().sprite.texture.width / GetComponent<Image>().sprite.texture.height > 1)
             {
                 GetComponent<RectTransform>().sizeDelta = new Vector2(280, 140);
 
