@@ -82,7 +82,7 @@ public class PlatformSceneSettings : MonoBehaviour
             // bit 0.
             uint targetMask = (uint)(IsLayerInMask(go.layer, realtimeLayers)
                 ? RenderingLayer1
-                : 1); // 1 = renderingLayerMask pour layer 0 (default)
+                : LightLayerDefault); // renderingLayerMask pour layer 0 (default)
 
             // Only differing masks are written so the log counts real changes.
             if (r.renderingLayerMask != targetMask)
