@@ -296,8 +296,8 @@ public class GameManager : MonoBehaviour
     }
     void Start()
     {
-        // Time stays frozen during Init, so every wait in Init before 843 is a frame yield rather
-        // than WaitForSeconds, which would never end at time scale 0.
+        // Time stays frozen during Init, so every wait in Init before time resumes is a frame
+        // yield rather than WaitForSeconds, which would never end at time scale 0.
         Time.timeScale = 0;
         isInit = true;
         // recuperation du slot sauvegarde
@@ -1371,7 +1371,7 @@ public class GameManager : MonoBehaviour
         LODGroup lodGroup = newTree.GetComponentInChildren<LODGroup>();
         if (lodGroup == null)
         {
-            SetLayerRecursive(newTree, targetLayer);
+            SetLayerRecursively(newTree, targetLayer);
             return;
         }
 
@@ -1392,7 +1392,7 @@ public class GameManager : MonoBehaviour
             GameObject lodObject = r.gameObject;
 
             lodObject.transform.SetParent(targetParent, worldPositionStays: true);
-            SetLayerRecursive(lodObject, targetLayer);
+            SetLayerRecursively(lodObject, targetLayer);
 
             // RENDER + RIM LIGHT
             SetRenderingLayerMaskRecursive(lodObject, LIGHT_LAYER_1);
@@ -1406,15 +1406,6 @@ public class GameManager : MonoBehaviour
         Destroy(newTree);
     }
 
-    void SetLayerRecursive(GameObject obj, int layer)
-    {
-        obj.layer = layer;
-
-        foreach (Transform child in obj.transform)
-        {
-            SetLayerRecursive(child.gameObject, layer);
-        }
-    }
     /// <summary>
     /// Bit 1 of the rendering layer mask, set on every renderer in the preview.
     /// </summary>
@@ -1556,19 +1547,9 @@ public class GameManager : MonoBehaviour
         // Buttons do nothing while loading.
         if (loader.activeSelf || isInit) return;
     }
-    void OnB(InputAction.CallbackContext ctx)
-    {
-        if (loader.activeSelf || isInit) return;
-        PauseMenu();
-    }
     void OnX(InputAction.CallbackContext ctx)
     {
         if (loader.activeSelf || isInit) return;
-    }
-    void OnY(InputAction.CallbackContext ctx)
-    {
-        if (loader.activeSelf || isInit) return;
-        PauseMenu();
     }
     void OnMenu(InputAction.CallbackContext ctx)
     {
