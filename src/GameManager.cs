@@ -857,11 +857,11 @@ public class GameManager : MonoBehaviour
 
         // genere le TP de depart
         Vector2 posUVStart = GetComponent<MiniMap>().WorldToUV(playerStartPos);
-        float posXInMap2 = (posUVStart.x - 0.5f) * mapRectSize.x;
-        float posYInMap2 = (posUVStart.y - 0.5f) * mapRectSize.y;
+        float posXInMapStart = (posUVStart.x - 0.5f) * mapRectSize.x;
+        float posYInMapStart = (posUVStart.y - 0.5f) * mapRectSize.y;
         GameObject startBTNForMap = Instantiate(buttonScluptForMap, carteVidePourPlayer.transform);
         RectTransform rtstartBTNForMap = startBTNForMap.GetComponent<RectTransform>();
-        rtstartBTNForMap.localPosition = new Vector3(posXInMap2, posYInMap2, -10);
+        rtstartBTNForMap.localPosition = new Vector3(posXInMapStart, posYInMapStart, -10);
         rtstartBTNForMap.localRotation = Quaternion.identity;
         rtstartBTNForMap.localScale = (isMobile && !isVR) ? new Vector3(2, 2, 2) : Vector3.one;
         startBTNForMap.GetComponent<BtnSculpt>().sculptId = 999;
